@@ -1,0 +1,495 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Diagnostics;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Text;
+using System.Collections.Generic;
+
+namespace DALVIRO
+{
+    class FirmwareUpgrade
+    {
+
+        private Int32 fwsize = new Int32();
+
+        private enum State
+        {
+            WAIT_FOR_RESET,
+            WAIT_FOR_READY,
+            READY
+        };
+
+        public String FirmUpgrade(List<String> script)
+        {
+            String clientname = Dns.GetHostName();
+            String ripResponseUrl = "         <UPDATE_RIB_FIRMWARE IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
+            String ifResponseUrl = "         <UPDATE_LANG_PACK IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
+            String fwResponseUrl = "         <UPDATE_FIRMWARE IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
+
+            List<String> result = new List<string>();
+            int length = 0;
+            if (GlobalVariable.FirmWareFile.Contains(".bin"))
+            {
+
+                for (int i = 0; i < script.Count; i++)
+                {
+
+                    if (!(script[i].Contains("UPDATE_RIB_FIRMWARE")))
+                    {
+                        length += script[i].Length;
+                        result.Add(script[i]);
+
+                    }
+                    else
+                    {
+                        length += script[i].Length;
+                        result.Add(ripResponseUrl);
+                    }
+                }
+            }
+
+            if (GlobalVariable.FirmWareFile.Contains(".lpk"))
+            {
+
+                for (int i = 0; i < script.Count; i++)
+                {
+                    if (!(script[i].Contains("UPDATE_LANG_PACK")))
+                    {
+                        length += script[i].Length;
+                        result.Add(script[i]);
+
+                    }
+                    else
+                    {
+                        length += script[i].Length;
+                        result.Add(ifResponseUrl);
+                    }
+                }
+            }
+
+
+            for (int i = 0; i < script.Count; i++)
+            {
+
+                if (!(script[i].Contains("UPDATE_FIRMWARE")))
+                {
+                    length += script[i].Length;
+                    result.Add(script[i]);
+
+                }
+                else
+                {
+                    length += script[i].Length;
+                    result.Add(fwResponseUrl);
+                }
+            }
+
+            String fileType = "--" + GlobalVariable.Boundary +
+            "\r\nContent-Disposition: form-data; name=\"fileType\"" +
+            "\r\n\r\n";
+
+            String fileImgHdr = "\r\n--" + GlobalVariable.Boundary +
+                    "\r\nContent-Disposition: form-data; name=\"fwimgfile\";" +
+                    "filename=\"" + GlobalVariable.FirmWareFile + "\"" + "\r\nContent-Type: application/octet-stream\r\n\r\n";
+            fwsize = fileType.Length + fileImgHdr.Length + GlobalVariable.FirmwareSize + ((GlobalVariable.Boundary).Length + 8);
+
+            String firmwareurl = "POST /cgi-bin/uploadRibclFiles HTTP/1.1" + "\r\nHOST: "
+                        + clientname + "\r\nTE: chunked" + "\r\nConnection: close" + "\r\nContent-Length: "
+                        + fwsize + "\r\nContent-Type: multipart/form-data; boundary=" + GlobalVariable.Boundary
+                        + "\r\n\r\n";
+            Console.WriteLine("\nFirmware image is being sent ...\n");
+            BinaryReader br = new BinaryReader(File.Open(GlobalVariable.FirmWareFile, FileMode.Open, FileAccess.Read));
+            byte[] fw;
+            try
+            {
+                int length1 = (int)br.BaseStream.Length;
+                fw = new byte[length1];
+                br.Read(fw, 0, length1);
+            }
+            finally
+            {
+                if (br != null)
+                    br.Dispose();
+            }
+
+            CheckAssembly.GetMethodResult("Connect", new object[] { Arguments.IP, Convert.ToInt16(Arguments.Port) });
+            CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { firmwareurl });
+            CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { fileType });
+            fwsize -= fileType.Length;
+            CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { fileImgHdr });
+            fwsize -= fileImgHdr.Length;
+
+            if (GlobalVariable.CheckMessage)
+                return "ERROR";
+
+            if (Arguments.Verbose)
+            {
+                Console.WriteLine("DALVIRO.exe Sending(" + firmwareurl.Length + ")");
+                Console.WriteLine(firmwareurl);
+                Console.WriteLine("DALVIRO.exe Sending(" + fileType.Length + ")");
+                Console.WriteLine(fileType);
+                Console.WriteLine("DALVIRO.exe Sending(" + fileImgHdr.Length + ")");
+                Console.WriteLine(fileImgHdr);
+            }
+
+            int status = 0;
+            try
+            {
+                Trace.WriteLine("Sending image of size:" + fw.Length);
+                Console.WriteLine("Sending image of size:" + fw.Length);
+                CheckAssembly.GetMethodResult("SendFWilo4", new object[] { fw, status });
+
+                if (status == 1)
+                {
+                    String result10 = "\nERROR:Could not send the firmware image file.";
+
+                    return result10;
+                }
+                else if (GlobalVariable.CheckMessage)
+                {
+                    return "ERROR";
+                }
+            }
+            catch (Exception e)
+            {
+                CheckAssembly.GetMethodResult("DisConnect", null);
+                Console.WriteLine("Error:Unable to upload Firmware.");
+                GlobalVariable.SetCheckMessage(true);
+                return e.Message;
+            }
+
+            String endBoundary = "\r\n--" + GlobalVariable.Boundary + "--\r\n";
+            CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { endBoundary });
+
+            if (GlobalVariable.CheckMessage)
+                return "ERROR";
+            if (Arguments.Verbose)
+            {
+                Console.WriteLine("DALVIRO.exe Sending(" + endBoundary.Length + ")");
+                Console.WriteLine(endBoundary);
+                Console.WriteLine("\n----- Responses -----\n");
+            }
+
+            Int32 foundCookie = 0;
+            char[] rcvbuf = new char[20480];
+            String Cookie = String.Empty;
+            Boolean done = true;
+
+            while (done)
+            {
+                // get some data back
+                // need to iterate over the data to get the FORM POST code and cookie
+                CheckAssembly.GetMethodResult("ReceiveFW", new object[] { foundCookie, rcvbuf });
+
+                if (GlobalVariable.CheckMessage)
+                    return "ERROR";
+
+                if (foundCookie == 0)
+                {
+                    done = false;
+                }
+                if (foundCookie < 0)
+                {
+                    CheckAssembly.GetMethodResult("DisConnect", null);
+                    return "MESSAGE='ERROR:Unable to to receive cookie from Firmware'";
+                }
+
+                String TempCookie = new String(rcvbuf);
+                Trace.WriteLine("TempCookie:" + TempCookie);
+
+                String FindCookie = "Set-Cookie: RibclFlash=";
+
+                if (TempCookie.Contains(FindCookie))
+                {
+                    int TotalCookie = TempCookie.IndexOf("Set-Cookie: RibclFlash=");
+                    Cookie = TempCookie.Substring(TotalCookie + 4);
+                    Cookie = Cookie.Substring(0, 70);
+                    Cookie = Cookie + "\r\n";
+
+                    Trace.WriteLine(Cookie);
+
+                    done = false;
+                }
+            } // end of while
+            CheckAssembly.GetMethodResult("DisConnect", null);
+            
+            string[] data = result.ToArray();
+            string[] packet;
+            if (Cookie.Length == 0)
+            {
+                packet = new String[3];
+                packet[0] = "POST /ribcl HTTP/1.1" + "\r\nHOST: " + clientname + "\r\nTE: chunked" + "\r\n";
+                packet[1] = "Connection: Close" + "\r\n";
+                packet[2] = "Content-length: " + length + "\r\n\r\n";
+                if (Arguments.Verbose)
+                {
+                    Console.WriteLine("\nUnable to receive the cookie sent by the firmware\n");
+                }
+            }
+            else
+            {
+
+                packet = new String[4];
+                packet[0] = "POST /ribcl HTTP/1.1" + "\r\nHOST: " + clientname + "\r\nTE: chunked" + "\r\n";
+                packet[1] = Cookie;
+                packet[2] = "Connection: Close" + "\r\n";
+                packet[3] = "Content-length: " + length + "\r\n\r\n";
+
+                if (Arguments.Verbose)
+                {
+                    Console.WriteLine("\nReceived the Cookie:\n {0}\n\n", Cookie);
+                }
+            }
+            if (Arguments.Verbose)
+            {
+                StringBuilder temp = new StringBuilder();
+                int length1 = 0;
+                for (int s = 0; s < packet.Length; s++)
+                {
+                    temp.Append(packet[s]);
+                    length1 += packet[s].Length;
+                }
+               
+                Console.WriteLine("DALVIRO.exe: Sending (" + length1 + ")");
+                Console.WriteLine(temp.ToString());
+                for (int count = 0; count < data.Length; count++)
+                {
+                    Console.WriteLine("DALVIRO.exe: Sending (" + data[count].Length + ")");
+                    Console.WriteLine(data[count] + "\n");
+                }
+            }
+            object result1 = CheckAssembly.GetMethodResult("iLOMultipleSend", new object[] { data, packet, Arguments.IP, Arguments.Port, true });
+
+
+            if (GlobalVariable.CheckMessage)
+                return "ERROR";
+
+            String temp2 = result1.ToString();
+            return temp2;
+        }
+
+
+        public String UpdateFirmwareIlo2(ref byte[] buf, int count,int maxTime, List<String> script)
+        {
+            StringBuilder logContainer = new StringBuilder();
+            StringBuilder Log = new StringBuilder();
+
+            logContainer.AppendFormat("<?xml version=\"1.0\"?>\r\n");
+
+            CheckAssembly.GetMethodResult("Connect", new object[] { Arguments.IP, Convert.ToInt16(Arguments.Port) });
+            if (GlobalVariable.CheckMessage)
+            {              
+                return "ERROR";
+            }
+
+            string ReturnResult = "";
+            String Data = String.Empty;
+            // sending <?xml version="1.0"?>
+            CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { logContainer.ToString() });
+            Data = CheckAssembly.GetMethodResult("iLO2SingleReceive", null) as string;
+            if (Arguments.Verbose)
+            {
+                Log.Append("DALVIRO.exe: Sending (" + logContainer.ToString().Length + ")" + logContainer.ToString() + System.Environment.NewLine);
+                Console.WriteLine("DALVIRO.exe: Sending (" + logContainer.ToString().Length + ")" + logContainer.ToString() + System.Environment.NewLine);
+
+                Log.Append(System.Environment.NewLine);
+                Console.Write("DALVIRO.exe: Receiving (" + Data.Length + ")" + System.Environment.NewLine);
+                Log.Append("DALVIRO.exe: Receiving (" + Data.Length + ")" + System.Environment.NewLine);
+                Log.Append(System.Environment.NewLine);
+            }
+            Console.WriteLine(System.Environment.NewLine + Data + System.Environment.NewLine);
+            int i;
+
+            for (i = 0; i < script.Count; i++)
+            {
+                if (!(script[i].Contains("UPDATE_RIB_FIRMWARE")))
+                {
+                    if (Arguments.Verbose)
+                    {
+                        Log.Append("DALVIRO.exe: Sending (" + script[i].Length + ")" + script[i] + "\n");
+                        Console.WriteLine("DALVIRO.exe: Sending (" + script[i].Length + ")" + script[i] + "\n");
+                    }
+                    CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { script[i] + System.Environment.NewLine });
+
+                    Data = CheckAssembly.GetMethodResult("iLO2SingleReceive", null) as string;
+
+                    if (Arguments.Verbose)
+                    {
+                        Console.Write("DALVIRO.exe: Receiving (" + Data.Length + ")" + System.Environment.NewLine + System.Environment.NewLine);
+                        Log.Append(System.Environment.NewLine + System.Environment.NewLine + "DALVIRO.exe: Receiving (" + Data.Length + ")" + System.Environment.NewLine + System.Environment.NewLine + Data + System.Environment.NewLine + System.Environment.NewLine);
+                    }
+                    Console.WriteLine(Data + System.Environment.NewLine);
+                }
+                else
+                {
+
+                    GlobalVariable.Message = Log.ToString();
+                    ReturnResult = SendImageIlo2(ref buf, count);
+                    Log.Replace(Log.ToString(), GlobalVariable.Message);
+                    Log.Append(System.Environment.NewLine);
+                }
+
+            }
+           
+            if (ReturnResult == "1")
+            {
+                Thread.Sleep(1000);
+                return ReturnResult;
+            }
+            else if (ReturnResult.Contains("ERROR"))
+            {
+                Thread.Sleep(1000);
+                return ReturnResult;
+            }
+            Console.WriteLine("Waiting to reset...");
+
+            Log.Append(System.Environment.NewLine + "Waiting to reset..." + System.Environment.NewLine);
+            GlobalVariable.Message = Log.ToString();
+            Thread.Sleep(1000);
+
+            WaitForReset(maxTime);
+            Log.Replace(Log.ToString(), GlobalVariable.Message);
+            
+            return ReturnResult;
+        }
+
+
+        private String SendImageIlo2(ref byte[] buf, int count)
+        {
+
+            int result = 0;
+
+            String tempLocation = "client";
+            String ret = "";
+            string data = string.Empty;
+            StringBuilder SendandReceive = new StringBuilder();
+            SendandReceive.Append(GlobalVariable.Message);
+
+            lock (this)
+            {
+                try
+                {
+
+
+                    String tmp = "      <UPDATE_RIB_FIRMWARE IMAGE_LOCATION=\"" + tempLocation + "\" IMAGE_LENGTH=\"" + count + "\"/>" + System.Environment.NewLine;
+
+                    if (Arguments.Verbose)
+                    {
+                        Console.WriteLine("DALVIRO.exe: Sending (" + tmp.Length + ")" + tmp + "\n");
+                        SendandReceive.Append(System.Environment.NewLine + "DALVIRO.exe: Sending (" + tmp.Length + ")" + tmp + "\n");
+                    }
+                    CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { tmp });
+                    data = CheckAssembly.GetMethodResult("iLO2SingleReceive", null) as string;
+                    if (Arguments.Verbose)
+                    {
+                        Console.WriteLine("DALVIRO.exe: Receiving (" + data.Length + ")" + System.Environment.NewLine + System.Environment.NewLine);
+                        SendandReceive.Append(System.Environment.NewLine + "DALVIRO.exe: Receiving (" + data.Length + ")" + System.Environment.NewLine + System.Environment.NewLine + data + System.Environment.NewLine + System.Environment.NewLine);
+                    }
+                    Console.WriteLine(data + System.Environment.NewLine);
+
+                    Trace.WriteLine("");
+                    Trace.WriteLine("SENDING " + count.ToString("0000000") + " byte image.");
+                    Trace.WriteLine("***************************");
+
+                    object[] temp = new object[1];
+
+                    ret = CheckAssembly.GetMethodResult("SendFW", new object[] { buf, count, temp }) as string;
+
+                    if (GlobalVariable.CheckMessage)
+                        return "ERROR";
+                    result = Convert.ToInt16(temp[0]);
+                    if (result == 1)
+                    {
+                        return ret;
+                    }
+
+
+                    GlobalVariable.Message = SendandReceive.ToString();
+
+                }
+                catch (Exception e)
+                {
+                    Trace.WriteLine(Arguments.IP + ": " + e.Message);
+                    ret = "ERROR:" + e.Message;
+                    return ret;
+                }
+                return ret;
+            }
+        }
+
+        public void WaitForReset(int maxTime)
+        {
+            string stringData = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+            StringBuilder BufferData = new StringBuilder();
+            BufferData.Append(GlobalVariable.Message);
+            byte[] sendbuff = System.Text.Encoding.ASCII.GetBytes(stringData);
+
+            Ping pingSender = new Ping();
+            PingOptions options = new PingOptions();
+
+            State state = State.WAIT_FOR_RESET;
+            Int32 time = 0;
+
+            while (state != State.READY)
+            {
+                System.Threading.Thread.Sleep(1000);
+                ++time;
+                PingReply reply;
+
+                switch (state)
+                {
+                    case State.WAIT_FOR_RESET:
+                        reply = pingSender.Send(Arguments.IP, 300, sendbuff, options);
+
+                        if (reply.Status != IPStatus.Success)
+                        {
+                            Trace.WriteLine(Arguments.IP + ": reset detected.");
+                            Console.WriteLine(Arguments.IP + ": reset detected.");
+                            BufferData.Append(System.Environment.NewLine + Arguments.IP + ": reset detected." + System.Environment.NewLine);
+                            state = State.WAIT_FOR_READY;
+                            time = 0;
+                            Console.WriteLine("Waiting to restart...");
+                            BufferData.Append(System.Environment.NewLine + "Waiting to restart..." + System.Environment.NewLine);
+                        }
+                        else
+                        {
+                            if (time >= maxTime)
+                            {
+                                Trace.WriteLine(Arguments.IP + ": timed out after " + maxTime + " seconds waiting for reset.");
+                                state = State.WAIT_FOR_READY;
+                                time = 0;
+                            }
+                        }
+                        break;
+                    case State.WAIT_FOR_READY:
+                        reply = pingSender.Send(Arguments.IP, 300, sendbuff, options);
+                        if (reply.Status == IPStatus.Success)
+                        {
+                            Trace.WriteLine(Arguments.IP + ": restart detected.");
+                            Console.WriteLine(Arguments.IP + ": restart detected.");
+                            BufferData.Append(System.Environment.NewLine + Arguments.IP + ": restart detected." + System.Environment.NewLine);
+                            System.Threading.Thread.Sleep(5000);
+                            state = State.READY;
+                        }
+                        else
+                        {
+                            if (time >= maxTime)
+                            {
+                                Trace.WriteLine(Arguments.IP + ": timed out after " + maxTime + " seconds waiting for restart.");
+                                throw new Exception("Possible failure. Unable to ping.");
+                            }
+                        }
+                        break;
+                    case State.READY:
+                        break;
+                }
+            }
+
+            GlobalVariable.Message = BufferData.ToString();
+        }
+        
+        
+    }
+  }

@@ -1,0 +1,7 @@
+namespace DALVIRO
+{
+    interface IMessage
+    {   
+        void DisplayMessage(string ProgramName);
+    }
+}
