@@ -27,6 +27,12 @@ namespace DALVIRO.Tests
             return folder;
         }
 
+        /// <summary>A RIBCL script that sends the commands in one block of LOGIN.</summary>
+        public static string Script(string user, string password, string block, params string[] commands) =>
+            "<RIBCL VERSION=\"2.0\">\n <LOGIN USER_LOGIN=\"" + user + "\" PASSWORD=\"" + password + "\">\n  <" + block + ">\n"
+            + string.Concat(commands.Select(command => "   " + command + "\n"))
+            + "  </" + block.Split(' ')[0] + ">\n </LOGIN>\n</RIBCL>\n";
+
         public static string Run(string folder, params string[] args) => Run(folder, null, args);
 
         /// <summary>Runs DALVIRO in the folder and returns all it printed.</summary>
