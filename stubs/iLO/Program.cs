@@ -1,0 +1,153 @@
+// Stand-in for the HP iLO management processor, a device this machine lacks: not an iLO.
+// It plays an iLO 3/4 on 127.0.0.1 over TLS, as far as DALVIRO and HPSSLConnection.Connection
+// use one: RIBCL scripts over HTTP, answered chunked with one RESPONSE per command.
+//   dotnet run --project stubs/iLO -- --port 8443 --user admin --password admin123
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace iLO
+{
+    static class Program
+    {
+        static string user = "admin";
+        static string password = "admin123";
+
+        static void Main(string[] args)
+        {
+            int port = 8443;
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--port": port = int.Parse(args[++i]); break;
+                    case "--user": user = args[++i]; break;
+                    case "--password": password = args[++i]; break;
+                }
+            }
+            using RSA key = RSA.Create(2048);
+            var request = new CertificateRequest("CN=iLO stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+
+            var listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            Console.WriteLine("listening on 127.0.0.1:" + port);
+            while (true)
+            {
+                using TcpClient client = listener.AcceptTcpClient();
+                try
+                {
+                    using var tls = new SslStream(client.GetStream());
+                    tls.AuthenticateAsServer(certificate);
+                    Serve(tls);
+                    tls.ShutdownAsync().Wait();
+                    // the client sends a byte or so past Content-length: read it all before closing
+                    while (tls.Read(new byte[4096], 0, 4096) > 0) { }
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("connection ended: " + e.Message);
+                }
+            }
+        }
+
+        /// <summary>Answers one HTTP request.</summary>
+        static void Serve(SslStream tls)
+        {
+            string header = "";
+            for (string line = ReadLine(tls); line != ""; line = ReadLine(tls))
+            {
+                header += line + "\n";
+            }
+            int length = int.Parse(HeaderValue(header, "Content-length") ?? "0");
+            string body = Encoding.Latin1.GetString(ReadBytes(tls, length));
+
+            if (body.Trim() == "<RIBCL VERSION=\"2.0\"></RIBCL>")
+            {
+                Write(tls, "HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nConnection: close\r\n\r\n");
+                return;
+            }
+            // a Content-length short of the script: the rest of the script follows it
+            while (body.Contains("<RIBCL") && !body.Contains("</RIBCL>"))
+            {
+                body += ReadLine(tls) + "\n";
+            }
+            string answer = Answer(body);
+            // Connection.Receive takes its first read for the header and cuts later reads from
+            // their first CR: header, chunk and end go as three writes, apart in time
+            Write(tls, "HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nTransfer-Encoding: chunked\r\nConnection: close\r\n\r\n");
+            Thread.Sleep(300);
+            Write(tls, Encoding.UTF8.GetByteCount(answer).ToString("x") + "\r\n" + answer + "\r\n");
+            Thread.Sleep(300);
+            Write(tls, "0\r\n\r\n");
+        }
+
+        /// <summary>The RIBCL answer to the first RIBCL document in the body.</summary>
+        static string Answer(string body)
+        {
+            int start = body.IndexOf("<RIBCL");
+            int end = body.IndexOf("</RIBCL>", start) + "</RIBCL>".Length;
+            XElement login = XElement.Parse(body.Substring(start, end - start)).Element("LOGIN");
+            if (!LoggedIn(login))
+            {
+                return Response("0x005F", "Login credentials rejected.");
+            }
+            return string.Concat(login.Elements().Elements().Select(Command));
+        }
+
+        static bool LoggedIn(XElement login) =>
+            (string)login.Attribute("USER_LOGIN") == user && (string)login.Attribute("PASSWORD") == password;
+
+        /// <summary>Accepts one command: prints it with its attributes and answers it.</summary>
+        static string Command(XElement command)
+        {
+            Console.WriteLine(command.Name + string.Concat(command.Attributes().Select(a => " " + a.Name + "=" + a.Value)));
+            return Response("0x0000", "No error");
+        }
+
+        static string Response(string status, string message) =>
+            "<?xml version=\"1.0\"?>\n<RIBCL VERSION=\"2.23\">\n<RESPONSE\n    STATUS=\"" + status + "\"\n    MESSAGE='" + message + "'\n     />\n</RIBCL>\n";
+
+        static string HeaderValue(string header, string name)
+        {
+            foreach (string line in header.Split('\n'))
+            {
+                if (line.StartsWith(name + ":", StringComparison.OrdinalIgnoreCase))
+                    return line.Substring(name.Length + 1).Trim();
+            }
+            return null;
+        }
+
+        static string ReadLine(SslStream tls)
+        {
+            var line = new StringBuilder();
+            for (int b = tls.ReadByte(); b != '\n'; b = tls.ReadByte())
+            {
+                if (b < 0) throw new EndOfStreamException("client closed");
+                line.Append((char)b);
+            }
+            return line.ToString().TrimEnd('\r');
+        }
+
+        static byte[] ReadBytes(SslStream tls, int count)
+        {
+            byte[] bytes = new byte[count];
+            tls.ReadExactly(bytes, 0, count);
+            return bytes;
+        }
+
+        static void Write(SslStream tls, string text)
+        {
+            tls.Write(Encoding.UTF8.GetBytes(text));
+            tls.Flush();
+        }
+    }
+}

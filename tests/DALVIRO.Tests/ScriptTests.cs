@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace DALVIRO.Tests
+{
+    /// <summary>Scripts sent to an iLO 3/4: the stand-in in its default mode.</summary>
+    public class ScriptTests : IClassFixture<StandIn>
+    {
+        readonly StandIn ilo;
+        readonly string folder = Dalviro.NewFolder();
+
+        public ScriptTests(StandIn ilo)
+        {
+            this.ilo = ilo;
+        }
+
+        string Server => "127.0.0.1:" + ilo.Port;
+
+        string WriteScript(string password, params string[] commands)
+        {
+            File.WriteAllText(Path.Combine(folder, "script.xml"), Dalviro.Script("admin", password, "SERVER_INFO MODE=\"read\"", commands));
+            return "script.xml";
+        }
+
+        [Fact]
+        public void ScriptSucceedsAndIsLoggedUnderTheServerName()
+        {
+            string output = Dalviro.Run(folder, "-s", Server, "-f", WriteScript("admin123", "<GET_HOST_POWER_STATUS/>", "<GET_SERVER_NAME/>"));
+            Assert.Equal(2, output.Split("MESSAGE='No error'").Length - 1);
+            Assert.Contains("Script succeeded for IP:" + Server, output);
+            string log = File.ReadAllText(Path.Combine(folder, "127.0.0.1"));
+            Assert.Contains("MESSAGE='No error'", log);
+            Assert.Contains("Script succeeded for IP:" + Server, log);
+        }
+
+        [Fact]
+        public void WrongPasswordFailsUnlessTheCommandLineGivesTheRightOne()
+        {
+            string script = WriteScript("wrong", "<GET_HOST_POWER_STATUS/>");
+            string output = Dalviro.Run(folder, "-s", Server, "-f", script);
+            Assert.Contains("Login credentials rejected.", output);
+            Assert.Contains("Script failed for IP:" + Server, output);
+
+            output = Dalviro.Run(folder, "-s", Server, "-f", script, "-u", "admin", "-p", "admin123");
+            Assert.Contains("Script succeeded for IP:" + Server, output);
+        }
+
+        [Fact]
+        public void SubstitutionReachesTheiLO()
+        {
+            string script = WriteScript("admin123", "<SET_HOST_POWER HOST_POWER=\"%power%\"/>");
+            string output = Dalviro.Run(folder, "-s", Server, "-f", script, "-t", "power=Yes");
+            Assert.Contains("Script succeeded for IP:" + Server, output);
+            Assert.Contains("SET_HOST_POWER HOST_POWER=Yes", ilo.Output);
+
+            output = Dalviro.Run(folder, "-s", Server, "-f", script, "-t", "power");
+            Assert.Contains("ERROR:Improper value passed.", output);
+            Assert.DoesNotContain("Script succeeded", output);
+        }
+
+        [Fact]
+        public void LogOptionWritesTheNamedFileAndVerbosePrintsWhatIsSent()
+        {
+            string output = Dalviro.Run(folder, "-s", Server, "-f", WriteScript("admin123", "<GET_SERVER_NAME/>"), "-l", "run.log", "-v");
+            Assert.Contains("DALVIRO.exe: Sending (", output);
+            Assert.Contains("<GET_SERVER_NAME/>", output);
+            string log = File.ReadAllText(Path.Combine(folder, "run.log"));
+            Assert.Contains("MESSAGE='No error'", log);
+            Assert.Contains("Script succeeded for IP:" + Server, log);
+            Assert.False(File.Exists(Path.Combine(folder, "127.0.0.1")));
+        }
+
+        [Fact]
+        public void ServerComesFromTheEnvironmentOrADnsName()
+        {
+            string script = WriteScript("admin123", "<GET_SERVER_NAME/>");
+            string output = Dalviro.Run(folder, new Dictionary<string, string> { ["DEVICEIPADDRESS0"] = Server }, "-f", script);
+            Assert.Contains("Script succeeded for IP:" + Server, output);
+
+            output = Dalviro.Run(folder, "-s", "localhost:" + ilo.Port, "-f", script);
+            Assert.Contains("Script succeeded for DNS:localhost:" + ilo.Port, output);
+        }
+    }
+}
