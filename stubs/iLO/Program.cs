@@ -1,8 +1,10 @@
 // Stand-in for the HP iLO management processor, a device this machine lacks: not an iLO.
 // It plays an iLO 3/4 on 127.0.0.1 over TLS, as far as DALVIRO and HPSSLConnection.Connection
-// use one: RIBCL scripts over HTTP, answered chunked with one RESPONSE per command.
+// use one: RIBCL scripts over HTTP, answered chunked with one RESPONSE per command, and firmware
+// images uploaded to /cgi-bin/uploadRibclFiles for the UPDATE_* command that follows with the cookie.
 //   dotnet run --project stubs/iLO -- --port 8443 --user admin --password admin123
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -20,6 +22,9 @@ namespace iLO
     {
         static string user = "admin";
         static string password = "admin123";
+        static readonly string[] flashCommands = { "UPDATE_RIB_FIRMWARE", "UPDATE_LANG_PACK", "UPDATE_FIRMWARE" };
+        /// <summary>uploaded images by the cookie issued for them</summary>
+        static readonly Dictionary<string, string> images = new Dictionary<string, string>();
 
         static void Main(string[] args)
         {
@@ -70,6 +75,18 @@ namespace iLO
             int length = int.Parse(HeaderValue(header, "Content-length") ?? "0");
             string body = Encoding.Latin1.GetString(ReadBytes(tls, length));
 
+            if (header.StartsWith("POST /cgi-bin/uploadRibclFiles"))
+            {
+                string boundary = "\r\n--" + HeaderValue(header, "Content-Type").Split("boundary=")[1];
+                int start = body.IndexOf("\r\n\r\n", body.IndexOf("name=\"fwimgfile\"")) + 4;
+                string image = body.Substring(start, body.LastIndexOf(boundary) - start);
+                // FirmUpgrade keeps the 70 characters after "Set-": a token of 51
+                string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(26)).Substring(0, 51);
+                images["RibclFlash=" + token] = image;
+                Console.WriteLine("image of " + image.Length + " bytes uploaded");
+                Write(tls, "HTTP/1.1 200 OK\r\nSet-Cookie: RibclFlash=" + token + "\r\nConnection: close\r\n\r\n");
+                return;
+            }
             if (body.Trim() == "<RIBCL VERSION=\"2.0\"></RIBCL>")
             {
                 Write(tls, "HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nConnection: close\r\n\r\n");
@@ -80,7 +97,8 @@ namespace iLO
             {
                 body += ReadLine(tls) + "\n";
             }
-            string answer = Answer(body);
+            images.TryGetValue(HeaderValue(header, "Cookie") ?? "", out string uploaded);
+            string answer = Answer(body, uploaded);
             // Connection.Receive takes its first read for the header and cuts later reads from
             // their first CR: header, chunk and end go as three writes, apart in time
             Write(tls, "HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nTransfer-Encoding: chunked\r\nConnection: close\r\n\r\n");
@@ -91,7 +109,7 @@ namespace iLO
         }
 
         /// <summary>The RIBCL answer to the first RIBCL document in the body.</summary>
-        static string Answer(string body)
+        static string Answer(string body, string uploaded)
         {
             int start = body.IndexOf("<RIBCL");
             int end = body.IndexOf("</RIBCL>", start) + "</RIBCL>".Length;
@@ -100,16 +118,21 @@ namespace iLO
             {
                 return Response("0x005F", "Login credentials rejected.");
             }
-            return string.Concat(login.Elements().Elements().Select(Command));
+            return string.Concat(login.Elements().Elements().Select(command => Command(command, uploaded)));
         }
 
         static bool LoggedIn(XElement login) =>
             (string)login.Attribute("USER_LOGIN") == user && (string)login.Attribute("PASSWORD") == password;
 
-        /// <summary>Accepts one command: prints it with its attributes and answers it.</summary>
-        static string Command(XElement command)
+        /// <summary>Accepts one command: prints it with its attributes and answers it.
+        /// A flash needs the image uploaded with the request's cookie, of IMAGE_LENGTH bytes.</summary>
+        static string Command(XElement command, string uploaded)
         {
             Console.WriteLine(command.Name + string.Concat(command.Attributes().Select(a => " " + a.Name + "=" + a.Value)));
+            if (flashCommands.Contains(command.Name.LocalName) && (string)command.Attribute("IMAGE_LENGTH") != uploaded?.Length.ToString())
+            {
+                return Response("0x0001", "No firmware image of IMAGE_LENGTH bytes uploaded with this cookie.");
+            }
             return Response("0x0000", "No error");
         }
 

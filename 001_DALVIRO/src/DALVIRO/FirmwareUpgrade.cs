@@ -139,7 +139,9 @@ namespace DALVIRO
             {
                 Trace.WriteLine("Sending image of size:" + fw.Length);
                 Console.WriteLine("Sending image of size:" + fw.Length);
-                CheckAssembly.GetMethodResult("SendFWilo4", new object[] { fw, status });
+                object[] sendFWArgs = new object[] { fw, status };
+                CheckAssembly.GetMethodResult("SendFWilo4", sendFWArgs);
+                status = (int)sendFWArgs[1];
 
                 if (status == 1)
                 {
@@ -181,7 +183,9 @@ namespace DALVIRO
             {
                 // get some data back
                 // need to iterate over the data to get the FORM POST code and cookie
-                CheckAssembly.GetMethodResult("ReceiveFW", new object[] { foundCookie, rcvbuf });
+                object[] receiveFWArgs = new object[] { foundCookie, rcvbuf };
+                CheckAssembly.GetMethodResult("ReceiveFW", receiveFWArgs);
+                foundCookie = (Int32)receiveFWArgs[0];
 
                 if (GlobalVariable.CheckMessage)
                     return "ERROR";
