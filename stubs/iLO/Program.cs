@@ -3,6 +3,10 @@
 // use one: RIBCL scripts over HTTP, answered chunked with one RESPONSE per command, and firmware
 // images uploaded to /cgi-bin/uploadRibclFiles for the UPDATE_* command that follows with the cookie.
 //   dotnet run --project stubs/iLO -- --port 8443 --user admin --password admin123
+// --ilo2 plays an iLO 2 instead: 404 to the detection, then RIBCL line by line, one reply a line.
+// --reset-pings: after an iLO 2 flash it stops answering ping for 10 s, as the iLO resets, by
+// writing /proc/sys/net/ipv4/icmp_echo_ignore_all. That setting belongs to the network namespace:
+// use it only in a private one (unshare -n, then ip link set lo up), beside the DALVIRO it serves.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +18,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace iLO
@@ -22,6 +27,8 @@ namespace iLO
     {
         static string user = "admin";
         static string password = "admin123";
+        static bool ilo2;
+        static bool resetPings;
         static readonly string[] flashCommands = { "UPDATE_RIB_FIRMWARE", "UPDATE_LANG_PACK", "UPDATE_FIRMWARE" };
         /// <summary>uploaded images by the cookie issued for them</summary>
         static readonly Dictionary<string, string> images = new Dictionary<string, string>();
@@ -36,6 +43,8 @@ namespace iLO
                     case "--port": port = int.Parse(args[++i]); break;
                     case "--user": user = args[++i]; break;
                     case "--password": password = args[++i]; break;
+                    case "--ilo2": ilo2 = true; break;
+                    case "--reset-pings": resetPings = true; break;
                 }
             }
             using RSA key = RSA.Create(2048);
@@ -64,16 +73,27 @@ namespace iLO
             }
         }
 
-        /// <summary>Answers one HTTP request.</summary>
+        /// <summary>Answers one HTTP request, or an iLO 2 script line by line.</summary>
         static void Serve(SslStream tls)
         {
+            string line = ReadLine(tls);
+            if (!line.StartsWith("POST "))
+            {
+                ServeLines(tls, line);
+            }
             string header = "";
-            for (string line = ReadLine(tls); line != ""; line = ReadLine(tls))
+            for (; line != ""; line = ReadLine(tls))
             {
                 header += line + "\n";
             }
             int length = int.Parse(HeaderValue(header, "Content-length") ?? "0");
             string body = Encoding.Latin1.GetString(ReadBytes(tls, length));
+
+            if (ilo2)
+            {
+                Write(tls, "HTTP/1.1 404 Not Found\r\nConnection: close\r\n\r\n");
+                return;
+            }
 
             if (header.StartsWith("POST /cgi-bin/uploadRibclFiles"))
             {
@@ -118,22 +138,81 @@ namespace iLO
             {
                 return Response("0x005F", "Login credentials rejected.");
             }
-            return string.Concat(login.Elements().Elements().Select(command => Command(command, uploaded)));
+            return string.Concat(login.Elements().Elements().Select(command =>
+                Command(command, (string)command.Attribute("IMAGE_LENGTH") == uploaded?.Length.ToString())));
         }
 
         static bool LoggedIn(XElement login) =>
             (string)login.Attribute("USER_LOGIN") == user && (string)login.Attribute("PASSWORD") == password;
 
         /// <summary>Accepts one command: prints it with its attributes and answers it.
-        /// A flash needs the image uploaded with the request's cookie, of IMAGE_LENGTH bytes.</summary>
-        static string Command(XElement command, string uploaded)
+        /// A flash needs its image ready: on an iLO 3/4, uploaded with the request's cookie, of IMAGE_LENGTH bytes.</summary>
+        static string Command(XElement command, bool imageReady)
         {
             Console.WriteLine(command.Name + string.Concat(command.Attributes().Select(a => " " + a.Name + "=" + a.Value)));
-            if (flashCommands.Contains(command.Name.LocalName) && (string)command.Attribute("IMAGE_LENGTH") != uploaded?.Length.ToString())
+            if (flashCommands.Contains(command.Name.LocalName) && !imageReady)
             {
                 return Response("0x0001", "No firmware image of IMAGE_LENGTH bytes uploaded with this cookie.");
             }
             return Response("0x0000", "No error");
+        }
+
+        /// <summary>
+        /// Speaks the iLO 2 line protocol: one reply, in one write, for each line the client sends;
+        /// a RESPONSE for LOGIN and for each command, a bare line end for the other lines.
+        /// The image of an UPDATE_RIB_FIRMWARE follows its line, unanswered.
+        /// </summary>
+        static void ServeLines(SslStream tls, string line)
+        {
+            var open = new List<string>();
+            bool loggedIn = false;
+            bool flashed = false;
+            for (; ; line = ReadLine(tls))
+            {
+                string tag = line.Trim();
+                string reply = "\r\n";
+                XElement element = null;
+                if (tag.StartsWith("</"))
+                {
+                    open.RemoveAt(open.Count - 1);
+                }
+                else if (tag.StartsWith("<") && !tag.StartsWith("<?"))
+                {
+                    element = XElement.Parse(tag.EndsWith("/>") ? tag : tag.TrimEnd('>') + "/>");
+                    if (element.Name == "LOGIN")
+                    {
+                        loggedIn = LoggedIn(element);
+                        reply = loggedIn ? Response("0x0000", "No error") : Response("0x005F", "Login credentials rejected.");
+                    }
+                    else if (loggedIn && open.Count >= 2 && open[open.Count - 2] == "LOGIN")
+                    {
+                        reply = Command(element, true);
+                    }
+                    if (!tag.EndsWith("/>")) open.Add(element.Name.LocalName);
+                }
+                Write(tls, reply);
+                if (element?.Name == "UPDATE_RIB_FIRMWARE")
+                {
+                    // SendFW writes the image in whole blocks of 4096 bytes
+                    int length = (int.Parse((string)element.Attribute("IMAGE_LENGTH")) + 4095) / 4096 * 4096;
+                    ReadBytes(tls, length);
+                    Console.WriteLine("image of " + length + " bytes flashed");
+                    flashed = true;
+                }
+                if (tag == "</RIBCL>" && flashed && resetPings)
+                {
+                    Reset();
+                }
+            }
+        }
+
+        /// <summary>The iLO resets after a flash: it stops answering ping for 10 s.</summary>
+        static void Reset()
+        {
+            const string ignorePings = "/proc/sys/net/ipv4/icmp_echo_ignore_all";
+            File.WriteAllText(ignorePings, "1");
+            Console.WriteLine("reset: not answering ping for 10 s");
+            Task.Delay(10000).ContinueWith(_ => File.WriteAllText(ignorePings, "0"));
         }
 
         static string Response(string status, string message) =>

@@ -36,9 +36,13 @@ namespace DALVIRO.Tests
         public static string Run(string folder, params string[] args) => Run(folder, null, args);
 
         /// <summary>Runs DALVIRO in the folder and returns all it printed.</summary>
-        public static string Run(string folder, IDictionary<string, string> env, params string[] args)
+        public static string Run(string folder, IDictionary<string, string> env, params string[] args) =>
+            Exec(folder, env, Path.Combine(Dir, "DALVIRO"), args);
+
+        /// <summary>Runs a program in the folder and returns all it printed.</summary>
+        public static string Exec(string folder, IDictionary<string, string> env, string program, params string[] args)
         {
-            var start = new ProcessStartInfo(Path.Combine(Dir, "DALVIRO"))
+            var start = new ProcessStartInfo(program)
             {
                 WorkingDirectory = folder,
                 RedirectStandardOutput = true,

@@ -331,7 +331,7 @@ namespace DALVIRO
 
                     GlobalVariable.Message = Log.ToString();
                     ReturnResult = SendImageIlo2(ref buf, count);
-                    Log.Replace(Log.ToString(), GlobalVariable.Message);
+                    Log.Clear().Append(GlobalVariable.Message);
                     Log.Append(System.Environment.NewLine);
                 }
 
@@ -397,13 +397,13 @@ namespace DALVIRO
                     Trace.WriteLine("SENDING " + count.ToString("0000000") + " byte image.");
                     Trace.WriteLine("***************************");
 
-                    object[] temp = new object[1];
+                    object[] temp = new object[] { buf, count, 0 };
 
-                    ret = CheckAssembly.GetMethodResult("SendFW", new object[] { buf, count, temp }) as string;
+                    ret = CheckAssembly.GetMethodResult("SendFW", temp) as string;
 
                     if (GlobalVariable.CheckMessage)
                         return "ERROR";
-                    result = Convert.ToInt16(temp[0]);
+                    result = Convert.ToInt16(temp[2]);
                     if (result == 1)
                     {
                         return ret;

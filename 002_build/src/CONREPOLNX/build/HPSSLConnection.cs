@@ -229,10 +229,9 @@ namespace HPSSLConnection
 			}
 		}
 
-		public  string iLO2SingleReceive(string machineName, int port)
+		public  string iLO2SingleReceive()
 		{
 			
-			Connect(machineName,port);
 			int seg = 0; 
 			string returnStr=""; 
 			
