@@ -79,7 +79,7 @@ namespace iLO
             string line = ReadLine(tls);
             if (!line.StartsWith("POST "))
             {
-                ServeLines(tls, line);
+                ServeLines(tls, line); // until the client closes
             }
             string header = "";
             for (; line != ""; line = ReadLine(tls))
@@ -136,7 +136,7 @@ namespace iLO
             XElement login = XElement.Parse(body.Substring(start, end - start)).Element("LOGIN");
             if (!LoggedIn(login))
             {
-                return Response("0x005F", "Login credentials rejected.");
+                return Rejected;
             }
             return string.Concat(login.Elements().Elements().Select(command =>
                 Command(command, (string)command.Attribute("IMAGE_LENGTH") == uploaded?.Length.ToString())));
@@ -182,7 +182,7 @@ namespace iLO
                     if (element.Name == "LOGIN")
                     {
                         loggedIn = LoggedIn(element);
-                        reply = loggedIn ? Response("0x0000", "No error") : Response("0x005F", "Login credentials rejected.");
+                        reply = loggedIn ? Response("0x0000", "No error") : Rejected;
                     }
                     else if (loggedIn && open.Count >= 2 && open[open.Count - 2] == "LOGIN")
                     {
@@ -214,6 +214,8 @@ namespace iLO
             Console.WriteLine("reset: not answering ping for 10 s");
             Task.Delay(10000).ContinueWith(_ => File.WriteAllText(ignorePings, "0"));
         }
+
+        static readonly string Rejected = Response("0x005F", "Login credentials rejected.");
 
         static string Response(string status, string message) =>
             "<?xml version=\"1.0\"?>\n<RIBCL VERSION=\"2.23\">\n<RESPONSE\n    STATUS=\"" + status + "\"\n    MESSAGE='" + message + "'\n     />\n</RIBCL>\n";
