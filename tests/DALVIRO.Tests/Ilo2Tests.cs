@@ -32,7 +32,7 @@ namespace DALVIRO.Tests
         {
             File.WriteAllText(Path.Combine(folder, "script.xml"),
                 Dalviro.Script("admin", "admin123", "SERVER_INFO MODE=\"read\"", "<GET_HOST_POWER_STATUS/>", "<GET_SERVER_NAME/>"));
-            string output = Dalviro.Run(folder, "-s", "127.0.0.1:" + ilo.Port, "-f", "script.xml");
+            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", "script.xml");
             Assert.Equal(3, output.Split("MESSAGE='No error'").Length - 1);
             Assert.Contains("Script succeeded for IP:127.0.0.1:" + ilo.Port, output);
             Assert.Contains("GET_SERVER_NAME", ilo.Output);
@@ -41,7 +41,7 @@ namespace DALVIRO.Tests
         [Fact]
         public void ImageOfAnotherSizeIsNotValid()
         {
-            string output = Dalviro.Run(folder, "-s", "127.0.0.1:" + ilo.Port, "-f", WriteFlashScript(1024 * 1024));
+            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", WriteFlashScript(1024 * 1024));
             Assert.Contains("iLO 2 image is not valid", output);
             Assert.DoesNotContain("UPDATE_RIB_FIRMWARE", ilo.Output);
         }

@@ -16,8 +16,6 @@ namespace DALVIRO.Tests
             this.ilo = ilo;
         }
 
-        string Server => "127.0.0.1:" + ilo.Port;
-
         string WriteScript(string password, params string[] commands)
         {
             File.WriteAllText(Path.Combine(folder, "script.xml"), Dalviro.Script("admin", password, "SERVER_INFO MODE=\"read\"", commands));
@@ -27,35 +25,35 @@ namespace DALVIRO.Tests
         [Fact]
         public void ScriptSucceedsAndIsLoggedUnderTheServerName()
         {
-            string output = Dalviro.Run(folder, "-s", Server, "-f", WriteScript("admin123", "<GET_HOST_POWER_STATUS/>", "<GET_SERVER_NAME/>"));
+            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", WriteScript("admin123", "<GET_HOST_POWER_STATUS/>", "<GET_SERVER_NAME/>"));
             Assert.Equal(2, output.Split("MESSAGE='No error'").Length - 1);
-            Assert.Contains("Script succeeded for IP:" + Server, output);
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
             string log = File.ReadAllText(Path.Combine(folder, "127.0.0.1"));
             Assert.Contains("MESSAGE='No error'", log);
-            Assert.Contains("Script succeeded for IP:" + Server, log);
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, log);
         }
 
         [Fact]
         public void WrongPasswordFailsUnlessTheCommandLineGivesTheRightOne()
         {
             string script = WriteScript("wrong", "<GET_HOST_POWER_STATUS/>");
-            string output = Dalviro.Run(folder, "-s", Server, "-f", script);
+            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script);
             Assert.Contains("Login credentials rejected.", output);
-            Assert.Contains("Script failed for IP:" + Server, output);
+            Assert.Contains("Script failed for IP:" + ilo.Server, output);
 
-            output = Dalviro.Run(folder, "-s", Server, "-f", script, "-u", "admin", "-p", "admin123");
-            Assert.Contains("Script succeeded for IP:" + Server, output);
+            output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script, "-u", "admin", "-p", "admin123");
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
         }
 
         [Fact]
         public void SubstitutionReachesTheiLO()
         {
             string script = WriteScript("admin123", "<SET_HOST_POWER HOST_POWER=\"%power%\"/>");
-            string output = Dalviro.Run(folder, "-s", Server, "-f", script, "-t", "power=Yes");
-            Assert.Contains("Script succeeded for IP:" + Server, output);
+            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script, "-t", "power=Yes");
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
             Assert.Contains("SET_HOST_POWER HOST_POWER=Yes", ilo.Output);
 
-            output = Dalviro.Run(folder, "-s", Server, "-f", script, "-t", "power");
+            output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script, "-t", "power");
             Assert.Contains("ERROR:Improper value passed.", output);
             Assert.DoesNotContain("Script succeeded", output);
         }
@@ -63,12 +61,12 @@ namespace DALVIRO.Tests
         [Fact]
         public void LogOptionWritesTheNamedFileAndVerbosePrintsWhatIsSent()
         {
-            string output = Dalviro.Run(folder, "-s", Server, "-f", WriteScript("admin123", "<GET_SERVER_NAME/>"), "-l", "run.log", "-v");
+            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", WriteScript("admin123", "<GET_SERVER_NAME/>"), "-l", "run.log", "-v");
             Assert.Contains("DALVIRO.exe: Sending (", output);
             Assert.Contains("<GET_SERVER_NAME/>", output);
             string log = File.ReadAllText(Path.Combine(folder, "run.log"));
             Assert.Contains("MESSAGE='No error'", log);
-            Assert.Contains("Script succeeded for IP:" + Server, log);
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, log);
             Assert.False(File.Exists(Path.Combine(folder, "127.0.0.1")));
         }
 
@@ -76,8 +74,8 @@ namespace DALVIRO.Tests
         public void ServerComesFromTheEnvironmentOrADnsName()
         {
             string script = WriteScript("admin123", "<GET_SERVER_NAME/>");
-            string output = Dalviro.Run(folder, new Dictionary<string, string> { ["DEVICEIPADDRESS0"] = Server }, "-f", script);
-            Assert.Contains("Script succeeded for IP:" + Server, output);
+            string output = Dalviro.Run(folder, new Dictionary<string, string> { ["DEVICEIPADDRESS0"] = ilo.Server }, "-f", script);
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
 
             output = Dalviro.Run(folder, "-s", "localhost:" + ilo.Port, "-f", script);
             Assert.Contains("Script succeeded for DNS:localhost:" + ilo.Port, output);
@@ -88,7 +86,7 @@ namespace DALVIRO.Tests
             File.WriteAllBytes(Path.Combine(folder, image), new byte[size]);
             string script = Dalviro.Script("admin", "admin123", "RIB_INFO MODE=\"write\"", "<" + command + " IMAGE_LOCATION=\"" + image + "\"/>");
             File.WriteAllText(Path.Combine(folder, "flash.xml"), script);
-            return Dalviro.Run(folder, "-s", Server, "-f", "flash.xml");
+            return Dalviro.Run(folder, "-s", ilo.Server, "-f", "flash.xml");
         }
 
         [Theory]
@@ -99,7 +97,7 @@ namespace DALVIRO.Tests
         {
             string output = Flash(command, image, size);
             Assert.Contains("MESSAGE='No error'", output);
-            Assert.Contains("Script succeeded for IP:" + Server, output);
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
             Assert.Contains("image of " + size + " bytes uploaded", ilo.Output);
             Assert.Contains(command + " IMAGE_LOCATION=" + image + " IMAGE_LENGTH=" + size, ilo.Output);
         }
@@ -109,7 +107,7 @@ namespace DALVIRO.Tests
         {
             string output = Flash("UPDATE_RIB_FIRMWARE", "empty.bin", 0);
             Assert.Contains("ERROR:Cannot flash iLO with zero size firmware file.", output);
-            Assert.Contains("Script failed for IP:" + Server, output);
+            Assert.Contains("Script failed for IP:" + ilo.Server, output);
         }
     }
 }

@@ -20,6 +20,8 @@ namespace DALVIRO.Tests
 
         public int Port { get; } = FreePort();
 
+        public string Server => "127.0.0.1:" + Port;
+
         public StandIn() : this(new string[0]) { }
 
         protected StandIn(params string[] options)
