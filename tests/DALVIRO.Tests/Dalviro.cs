@@ -33,6 +33,15 @@ namespace DALVIRO.Tests
             + string.Concat(commands.Select(command => "   " + command + "\n"))
             + "  </" + block.Split(' ')[0] + ">\n </LOGIN>\n</RIBCL>\n";
 
+        /// <summary>Writes an image of the size and flash.xml, a script that flashes it with the command.</summary>
+        public static string WriteFlashScript(string folder, string command, string image, int size)
+        {
+            File.WriteAllBytes(Path.Combine(folder, image), new byte[size]);
+            File.WriteAllText(Path.Combine(folder, "flash.xml"),
+                Script("admin", "admin123", "RIB_INFO MODE=\"write\"", "<" + command + " IMAGE_LOCATION=\"" + image + "\"/>"));
+            return "flash.xml";
+        }
+
         public static string Run(string folder, params string[] args) => Run(folder, null, args);
 
         /// <summary>Runs DALVIRO in the folder and returns all it printed.</summary>

@@ -19,13 +19,7 @@ namespace DALVIRO.Tests
             this.ilo = ilo;
         }
 
-        string WriteFlashScript(int size)
-        {
-            File.WriteAllBytes(Path.Combine(folder, "ilo2.bin"), new byte[size]);
-            File.WriteAllText(Path.Combine(folder, "flash.xml"),
-                Dalviro.Script("admin", "admin123", "RIB_INFO MODE=\"write\"", "<UPDATE_RIB_FIRMWARE IMAGE_LOCATION=\"ilo2.bin\"/>"));
-            return "flash.xml";
-        }
+        string WriteFlashScript(int size) => Dalviro.WriteFlashScript(folder, "UPDATE_RIB_FIRMWARE", "ilo2.bin", size);
 
         [Fact]
         public void ScriptIsAnsweredLineByLine()
@@ -34,7 +28,7 @@ namespace DALVIRO.Tests
                 Dalviro.Script("admin", "admin123", "SERVER_INFO MODE=\"read\"", "<GET_HOST_POWER_STATUS/>", "<GET_SERVER_NAME/>"));
             string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", "script.xml");
             Assert.Equal(3, output.Split("MESSAGE='No error'").Length - 1);
-            Assert.Contains("Script succeeded for IP:127.0.0.1:" + ilo.Port, output);
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
             Assert.Contains("GET_SERVER_NAME", ilo.Output);
         }
 

@@ -81,13 +81,8 @@ namespace DALVIRO.Tests
             Assert.Contains("Script succeeded for DNS:localhost:" + ilo.Port, output);
         }
 
-        string Flash(string command, string image, int size)
-        {
-            File.WriteAllBytes(Path.Combine(folder, image), new byte[size]);
-            string script = Dalviro.Script("admin", "admin123", "RIB_INFO MODE=\"write\"", "<" + command + " IMAGE_LOCATION=\"" + image + "\"/>");
-            File.WriteAllText(Path.Combine(folder, "flash.xml"), script);
-            return Dalviro.Run(folder, "-s", ilo.Server, "-f", "flash.xml");
-        }
+        string Flash(string command, string image, int size) =>
+            Dalviro.Run(folder, "-s", ilo.Server, "-f", Dalviro.WriteFlashScript(folder, command, image, size));
 
         [Theory]
         [InlineData("UPDATE_RIB_FIRMWARE", "ilo.bin", 300000)]
