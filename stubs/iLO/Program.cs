@@ -2,7 +2,9 @@
 // It plays an iLO 3/4 on 127.0.0.1 over TLS, as far as DALVIRO and HPSSLConnection.Connection
 // use one: RIBCL scripts over HTTP, answered chunked with one RESPONSE per command, and firmware
 // images uploaded to /cgi-bin/uploadRibclFiles for the UPDATE_* command that follows with the cookie.
-//   dotnet run --project stubs/iLO -- --port 8443 --user admin --password admin123
+//   dotnet run --project stubs/iLO -- --port 8443 --user admin --password admin123 --cert ilo.pem
+// Its certificate, for 127.0.0.1 and localhost, is new at each start: --cert writes it to a file
+// for DALVIRO to trust (SSL_CERT_FILE=ilo.pem).
 // --ilo2 plays an iLO 2 instead: 404 to the detection, then RIBCL line by line, one reply a line.
 // --reset-pings: after an iLO 2 flash it stops answering ping for 10 s, as the iLO resets, by
 // writing /proc/sys/net/ipv4/icmp_echo_ignore_all. That setting belongs to the network namespace:
@@ -36,6 +38,7 @@ namespace iLO
         static void Main(string[] args)
         {
             int port = 8443;
+            string certFile = null;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -45,11 +48,17 @@ namespace iLO
                     case "--password": password = args[++i]; break;
                     case "--ilo2": ilo2 = true; break;
                     case "--reset-pings": resetPings = true; break;
+                    case "--cert": certFile = args[++i]; break;
                 }
             }
             using RSA key = RSA.Create(2048);
-            var request = new CertificateRequest("CN=iLO stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var request = new CertificateRequest("CN=iLO stand-in on port " + port, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var names = new SubjectAlternativeNameBuilder();
+            names.AddIpAddress(IPAddress.Loopback);
+            names.AddDnsName("localhost");
+            request.CertificateExtensions.Add(names.Build());
             X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+            if (certFile != null) File.WriteAllText(certFile, certificate.ExportCertificatePem());
 
             var listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
@@ -119,8 +128,8 @@ namespace iLO
             }
             images.TryGetValue(HeaderValue(header, "Cookie") ?? "", out string uploaded);
             string answer = Answer(body, uploaded);
-            // Connection.Receive takes its first read for the header and cuts later reads from
-            // their first CR: header, chunk and end go as three writes, apart in time
+            // Connection.Receive takes its first read for the header and a chunk-size line only at
+            // the start of a later read: header, chunk and end go as three writes, apart in time
             Write(tls, "HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nTransfer-Encoding: chunked\r\nConnection: close\r\n\r\n");
             Thread.Sleep(300);
             Write(tls, Encoding.UTF8.GetByteCount(answer).ToString("x") + "\r\n" + answer + "\r\n");
@@ -159,8 +168,9 @@ namespace iLO
 
         /// <summary>
         /// Speaks the iLO 2 line protocol: one reply, in one write, for each line the client sends;
-        /// a RESPONSE for LOGIN and for each command, a bare line end for the other lines.
-        /// The image of an UPDATE_RIB_FIRMWARE follows its line, unanswered.
+        /// a RESPONSE for LOGIN and for each command, a syntax error for a line that is no tag,
+        /// a bare line end for the other lines. The image of an UPDATE_RIB_FIRMWARE, IMAGE_LENGTH bytes,
+        /// follows its line, unanswered.
         /// </summary>
         static void ServeLines(SslStream tls, string line)
         {
@@ -190,11 +200,14 @@ namespace iLO
                     }
                     if (!tag.EndsWith("/>")) open.Add(element.Name.LocalName);
                 }
+                else if (!tag.StartsWith("<") && tag != "")
+                {
+                    reply = Response("0x0001", "Syntax error.");
+                }
                 Write(tls, reply);
                 if (element?.Name == "UPDATE_RIB_FIRMWARE")
                 {
-                    // SendFW writes the image in whole blocks of 4096 bytes
-                    int length = (int.Parse((string)element.Attribute("IMAGE_LENGTH")) + 4095) / 4096 * 4096;
+                    int length = int.Parse((string)element.Attribute("IMAGE_LENGTH"));
                     ReadBytes(tls, length);
                     Console.WriteLine("image of " + length + " bytes flashed");
                     flashed = true;

@@ -48,12 +48,14 @@ namespace DALVIRO.Tests
         public void FlashWaitsForTheResetAndRestart()
         {
             int port = StandIn.FreePort();
-            string shell = "ip link set lo up; dotnet '" + StandIn.Program + "' --port " + port + " --ilo2 --reset-pings > ilo.log &"
+            int size = 2560 * 1024 + 1000;
+            string shell = "ip link set lo up; dotnet '" + StandIn.Program + "' " + string.Join(" ", StandIn.Options(port)) + " --ilo2 --reset-pings > ilo.log &"
                 + " until grep -q listening ilo.log; do sleep 0.2; done;"
-                + " '" + Path.Combine(Dalviro.Dir, "DALVIRO") + "' -s 127.0.0.1:" + port + " -f " + WriteFlashScript(2560 * 1024)
+                + " '" + Path.Combine(Dalviro.Dir, "DALVIRO") + "' -s 127.0.0.1:" + port + " -f " + WriteFlashScript(size)
                 + "; kill $!; cat ilo.log";
             string output = Dalviro.Exec(folder, null, "unshare", "-n", "sh", "-c", shell);
-            Assert.Contains("image of " + 2560 * 1024 + " bytes flashed", output);
+            Assert.Contains("image of " + size + " bytes flashed", output);
+            Assert.DoesNotContain("Syntax error", output);
             Assert.Contains("127.0.0.1: reset detected.", output);
             Assert.Contains("127.0.0.1: restart detected.", output);
             Assert.Contains("Firmware Flash Completed...", output);

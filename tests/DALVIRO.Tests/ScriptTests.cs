@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace DALVIRO.Tests
@@ -25,12 +26,19 @@ namespace DALVIRO.Tests
         [Fact]
         public void ScriptSucceedsAndIsLoggedUnderTheServerName()
         {
-            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", WriteScript("admin123", "<GET_HOST_POWER_STATUS/>", "<GET_SERVER_NAME/>"));
-            Assert.Equal(2, output.Split("MESSAGE='No error'").Length - 1);
+            // an answer of many commands spans several reads of the connection
+            string script = WriteScript("admin123", Enumerable.Repeat("<GET_SERVER_NAME/>", 100).ToArray());
+            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script);
+            Assert.Equal(100, output.Split("MESSAGE='No error'").Length - 1);
             Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
             string log = File.ReadAllText(Path.Combine(folder, "127.0.0.1"));
             Assert.Contains("MESSAGE='No error'", log);
             Assert.Contains("Script succeeded for IP:" + ilo.Server, log);
+
+            // a machine that does not trust the iLO's certificate sends it nothing
+            output = Dalviro.Run(folder, new Dictionary<string, string> { ["SSL_CERT_DIR"] = "/etc/ssl/certs" }, "-s", ilo.Server, "-f", script);
+            Assert.Contains("ERROR:Authentication failed - closing the connection.", output);
+            Assert.DoesNotContain("MESSAGE=", output);
         }
 
         [Fact]

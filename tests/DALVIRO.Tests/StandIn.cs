@@ -15,6 +15,18 @@ namespace DALVIRO.Tests
     {
         public static readonly string Program = Path.Combine(Path.GetFullPath(Dalviro.Meta("StandInDir")), "iLO.dll");
 
+        /// <summary>The folder of the stand-ins' certificates: DALVIRO's SSL_CERT_DIR, so it trusts them.</summary>
+        public static readonly string CertDir = Dalviro.NewFolder(withDll: false);
+
+        static StandIn()
+        {
+            Environment.SetEnvironmentVariable("SSL_CERT_DIR", CertDir);
+        }
+
+        /// <summary>The options that start a stand-in on the port with its certificate in CertDir.</summary>
+        public static string[] Options(int port) =>
+            new[] { "--port", port.ToString(), "--cert", Path.Combine(CertDir, port + ".pem") };
+
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
 
@@ -27,8 +39,8 @@ namespace DALVIRO.Tests
         protected StandIn(params string[] options)
         {
             var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-            foreach (string arg in new[] { Program, "--port", Port.ToString(), "--user", "admin", "--password", "admin123" })
-                start.ArgumentList.Add(arg);
+            start.ArgumentList.Add(Program);
+            foreach (string arg in Options(Port)) start.ArgumentList.Add(arg);
             foreach (string option in options) start.ArgumentList.Add(option);
             process = Process.Start(start);
             process.OutputDataReceived += (sender, line) => { lock (output) output.AppendLine(line.Data); };

@@ -26,7 +26,7 @@ namespace HPSSLConnection
 			X509Chain chain, 
 			SslPolicyErrors sslPolicyErrors) 
 		{ 
-			return true;
+			return sslPolicyErrors == SslPolicyErrors.None;
 		} 
 		#pragma warning restore 219
 
@@ -113,8 +113,8 @@ namespace HPSSLConnection
 			else
 			{
 				respString = "ERROR - Unable to send the script to iLO. iLO might be busy.";
-				sslStream.Flush();
-				client.Close();
+				if (sslStream != null) sslStream.Flush();
+				if (client != null) client.Close();
 			}
 			
 			return respString;
@@ -150,9 +150,9 @@ namespace HPSSLConnection
 					int chunksize = messageString.Length; 
 					if (chunksize > 0) 
 					{ 
-						if (char.IsDigit(messageString[0])||messageString!="") 
+						int temp = messageString.IndexOf('\r'), size; 
+						if (temp > 0 && int.TryParse(messageString.Substring(0, temp), System.Globalization.NumberStyles.AllowHexSpecifier, null, out size)) 
 						{ 
-							int temp = messageString.IndexOf('\r'); 
 							messageString = messageString.Substring(temp); 
 							chunksize = messageString.Length; 
 						} 
@@ -408,7 +408,7 @@ namespace HPSSLConnection
 				for(int i=0;i<count;i+=4096)
 				{
 					Trace.WriteLine(now+": " + (i+4096).ToString("0000000") + " sent.");
-				sslStream.Write (buffer,i,4096);
+				sslStream.Write (buffer,i,Math.Min(4096,count-i));
 					
 				}
 				er =0;
