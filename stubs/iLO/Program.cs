@@ -121,11 +121,6 @@ namespace iLO
                 Write(tls, "HTTP/1.1 200 OK\r\nContent-Type: text/xml\r\nConnection: close\r\n\r\n");
                 return;
             }
-            // a Content-length short of the script: the rest of the script follows it
-            while (body.Contains("<RIBCL") && !body.Contains("</RIBCL>"))
-            {
-                body += ReadLine(tls) + "\n";
-            }
             images.TryGetValue(HeaderValue(header, "Cookie") ?? "", out string uploaded);
             string answer = Answer(body, uploaded);
             // Connection.Receive takes its first read for the header and a chunk-size line only at
@@ -137,12 +132,10 @@ namespace iLO
             Write(tls, "0\r\n\r\n");
         }
 
-        /// <summary>The RIBCL answer to the first RIBCL document in the body.</summary>
+        /// <summary>The RIBCL answer to the body, one RIBCL document of Content-length bytes.</summary>
         static string Answer(string body, string uploaded)
         {
-            int start = body.IndexOf("<RIBCL");
-            int end = body.IndexOf("</RIBCL>", start) + "</RIBCL>".Length;
-            XElement login = XElement.Parse(body.Substring(start, end - start)).Element("LOGIN");
+            XElement login = XElement.Parse(body.Substring(body.IndexOf("<RIBCL"))).Element("LOGIN");
             if (!LoggedIn(login))
             {
                 return Rejected;
@@ -212,9 +205,10 @@ namespace iLO
                     Console.WriteLine("image of " + length + " bytes flashed");
                     flashed = true;
                 }
-                if (tag == "</RIBCL>" && flashed && resetPings)
+                if (tag == "</RIBCL>")
                 {
-                    Reset();
+                    Console.WriteLine("script ended");
+                    if (flashed && resetPings) Reset();
                 }
             }
         }

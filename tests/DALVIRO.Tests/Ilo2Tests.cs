@@ -25,11 +25,12 @@ namespace DALVIRO.Tests
         public void ScriptIsAnsweredLineByLine()
         {
             File.WriteAllText(Path.Combine(folder, "script.xml"),
-                Dalviro.Script("admin", "admin123", "SERVER_INFO MODE=\"read\"", "<GET_HOST_POWER_STATUS/>", "<GET_SERVER_NAME/>"));
+                Dalviro.Script("admin", "admin123", "SERVER_INFO MODE=\"read\"", "<GET_HOST_POWER_STATUS/>", "<!-- the name -->", "<GET_SERVER_NAME/>"));
             string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", "script.xml");
             Assert.Equal(3, output.Split("MESSAGE='No error'").Length - 1);
             Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
             Assert.Contains("GET_SERVER_NAME", ilo.Output);
+            Assert.Contains("script ended", ilo.Output);
         }
 
         [Fact]

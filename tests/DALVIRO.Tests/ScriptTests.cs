@@ -85,6 +85,9 @@ namespace DALVIRO.Tests
             string output = Dalviro.Run(folder, new Dictionary<string, string> { ["DEVICEIPADDRESS0"] = ilo.Server }, "-f", script);
             Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
 
+            output = Dalviro.Run(folder, new Dictionary<string, string> { ["DEVICEIPADDRESS0"] = "localhost:" + ilo.Port }, "-f", script);
+            Assert.Contains("Script succeeded for DNS:localhost:" + ilo.Port, output);
+
             output = Dalviro.Run(folder, "-s", "localhost:" + ilo.Port, "-f", script);
             Assert.Contains("Script succeeded for DNS:localhost:" + ilo.Port, output);
         }

@@ -31,6 +31,16 @@ namespace DALVIRO.Tests
         }
 
         [Fact]
+        public void ServerNameWithAHyphenIsNoOption()
+        {
+            string folder = Dalviro.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "script.xml"), "<RIBCL VERSION=\"2.0\"></RIBCL>");
+            string output = Dalviro.Run(folder, "-c", "-s", "ilo-1.example.com", "-f", "script.xml");
+            Assert.Contains("script.xml is a valid XML file.", output);
+            Assert.DoesNotContain(Usage, output);
+        }
+
+        [Fact]
         public void FolderWithoutConnectionDllSaysSo()
         {
             string output = Dalviro.Run(Dalviro.NewFolder(withDll: false));

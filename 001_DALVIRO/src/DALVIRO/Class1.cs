@@ -233,7 +233,7 @@ namespace DALVIRO
                                         }
                                     }
 
-                                    if (listStr.Count == (str.Length - 1))
+                                    if (listStr.Count > 0)
                                     {
                                         listStr.Add("\r\n\r");
 

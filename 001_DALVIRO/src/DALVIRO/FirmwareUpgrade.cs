@@ -29,6 +29,7 @@ namespace DALVIRO
             String fwResponseUrl = "         <UPDATE_FIRMWARE IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
 
             List<String> result = new List<string>();
+            // Content-length of the script: each line goes with the "\n" that SendLine adds
             int length = 0;
             if (GlobalVariable.FirmWareFile.Contains(".bin"))
             {
@@ -38,50 +39,50 @@ namespace DALVIRO
 
                     if (!(script[i].Contains("UPDATE_RIB_FIRMWARE")))
                     {
-                        length += script[i].Length;
+                        length += script[i].Length + 1;
                         result.Add(script[i]);
 
                     }
                     else
                     {
-                        length += script[i].Length;
+                        length += ripResponseUrl.Length + 1;
                         result.Add(ripResponseUrl);
                     }
                 }
             }
 
-            if (GlobalVariable.FirmWareFile.Contains(".lpk"))
+            else if (GlobalVariable.FirmWareFile.Contains(".lpk"))
             {
 
                 for (int i = 0; i < script.Count; i++)
                 {
                     if (!(script[i].Contains("UPDATE_LANG_PACK")))
                     {
-                        length += script[i].Length;
+                        length += script[i].Length + 1;
                         result.Add(script[i]);
 
                     }
                     else
                     {
-                        length += script[i].Length;
+                        length += ifResponseUrl.Length + 1;
                         result.Add(ifResponseUrl);
                     }
                 }
             }
 
-
+            else
             for (int i = 0; i < script.Count; i++)
             {
 
                 if (!(script[i].Contains("UPDATE_FIRMWARE")))
                 {
-                    length += script[i].Length;
+                    length += script[i].Length + 1;
                     result.Add(script[i]);
 
                 }
                 else
                 {
-                    length += script[i].Length;
+                    length += fwResponseUrl.Length + 1;
                     result.Add(fwResponseUrl);
                 }
             }

@@ -238,8 +238,8 @@ namespace DALVIRO
                     //port value
                     ServerName = Server.Substring(0, pos);
                     GlobalVariable.SetServerName(ServerName);
-                    IPAddress ip = IPAddress.Parse(ServerName);
-                    if (ip.AddressFamily ==
+                    IPAddress ip;
+                    if (IPAddress.TryParse(ServerName, out ip) && ip.AddressFamily ==
                             AddressFamily.InterNetwork)
                     {
                         //set IPV4 bool to true
@@ -968,7 +968,7 @@ namespace DALVIRO
                                         return;
                                     }
 
-                                    if (args[i + 1].Contains("-") == true)
+                                    if (args[i + 1].StartsWith("-") == true)
                                     {
                                         GlobalVariable.SetCheckMessage(true);
                                         return;
