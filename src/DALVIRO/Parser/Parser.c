@@ -1,6 +1,6 @@
 /*
  * Parser.dll: the XML check behind DALVIRO's -c switch.
- * Class1.Main writes the script to Buffer.xml and calls Parser() with its full path.
+ * Program.Main writes the script to Buffer.xml and calls Parser() with its full path.
  */
 #include <libxml/parser.h>
 
