@@ -102,7 +102,7 @@ namespace DALVIRO
                         else
                         {
 
-                            GetUserName();
+                            GetUserAndPass();
 
                             ReplaceStringXML(Arguments.UserName,
                                              Arguments.Password);
@@ -160,7 +160,7 @@ namespace DALVIRO
                            else
                            {
 
-                               GetUserName();
+                               GetUserAndPass();
                                 ReplaceStringXML(Arguments.UserName,
                                                  Arguments.Password);
                             
@@ -426,9 +426,9 @@ namespace DALVIRO
            //strip the UserName 
             if (Arguments.UserName == null)
             {
-                string username1 = "USER_LOGIN=\"";
-                int u = username1.Length;
-                temp = temp.Substring(temp.IndexOf(username1) + u);
+                string userToken = "USER_LOGIN=\"";
+                int u = userToken.Length;
+                temp = temp.Substring(temp.IndexOf(userToken) + u);
                 temp = temp.Substring(0, temp.IndexOf("\""));
                 int replaceLength = temp.Length ;
                 string username2 = temp.Substring(0, replaceLength);
@@ -440,11 +440,11 @@ namespace DALVIRO
             //strip the UserName and 'Password
             if (Arguments.Password == null)
             {
-                string password1 = "PASSWORD=\"";
+                string passwordToken = "PASSWORD=\"";
 
-                int p = password1.Length;
+                int p = passwordToken.Length;
                 temp = Arguments.Buffer;
-                temp =temp.Substring(temp.IndexOf(password1) + p);
+                temp =temp.Substring(temp.IndexOf(passwordToken) + p);
                 temp = temp.Substring(0, temp.IndexOf("\""));
                 int replaceLength = temp.Length ;
                 string password2 = temp.Substring(0, replaceLength);
@@ -456,35 +456,35 @@ namespace DALVIRO
         }
 
         /// <summary>
-        /// GetUserName: Get the username and password 
+        /// GetUserAndPass: Get the username and password 
         /// </summary>
-        private void GetUserName()
+        private void GetUserAndPass()
         {
             
             //Take the buffer read from file
             string temp = Arguments.Buffer;
-            string[] EndToken = {"USER_LOGIN=\"","PASSWORD=\""};
-            foreach (string str in EndToken)
+            string[] startToken = {"USER_LOGIN=\"","PASSWORD=\""};
+            foreach (string str in startToken)
             {
                 int u = str.Length;
                 string part = temp.Substring(temp.IndexOf(str) + u);
 
                 //if iteration is for Password
-                if (str == EndToken[1])
+                if (str == startToken[1])
                 {
-                    string password2 = part.Substring(0, part.IndexOf(">"));
-                    int replaceLength = password2.Length;
-                    password2 = password2.Substring(0, replaceLength-1);
-                    Arguments.Password = password2;
+                    string password = part.Substring(0, part.IndexOf(">"));
+                    int replaceLength = password.Length;
+                    password = password.Substring(0, replaceLength-1);
+                    Arguments.Password = password;
                     
                 }
                 //If iteration is for Username
                 else
                 {
-                    string username2 = part.Substring(0, part.IndexOf(EndToken[1]));
-                    int replaceLength = username2.Length;
-                    username2 = username2.Substring(0, replaceLength - 2);
-                    Arguments.UserName = username2;
+                    string userName = part.Substring(0, part.IndexOf(startToken[1]));
+                    int replaceLength = userName.Length;
+                    userName = userName.Substring(0, replaceLength - 2);
+                    Arguments.UserName = userName;
 
                 }
 
@@ -703,7 +703,7 @@ namespace DALVIRO
                 str = endData.Substring(0, endData.IndexOf("\""));
 
                 int length = str.Length;
-                string temp = str.Substring(length - 4, 4);
+                extension = str.Substring(length - 4, 4);
 
                 //for opening the file
                 try
@@ -746,7 +746,7 @@ namespace DALVIRO
                 catch(Exception)
                 {
                     
-                    if (temp.Equals(".lpk"))
+                    if (extension.Equals(".lpk"))
                     {
                         Console.WriteLine("ERROR:Cannot open Language image file " + str);
                         GlobalVariable.Message = "\nERROR:Cannot open Language image file " + str;

@@ -16,12 +16,12 @@ namespace DALVIRO
                 if (message.Contains("MESSAGE"))
                 {
                     Int32 RetIndex = message.LastIndexOf("MESSAGE='");
-                    string CompleteMsg1 = message.Substring(RetIndex, message.Length - RetIndex);
+                    string LastMessage = message.Substring(RetIndex, message.Length - RetIndex);
 
-                    if (CompleteMsg1.Contains("ERROR"))
+                    if (LastMessage.Contains("ERROR"))
                         return false;
 
-                    if (CompleteMsg1.Contains(@"MESSAGE='No error'"))
+                    if (LastMessage.Contains(@"MESSAGE='No error'"))
                         return true;
 
                     return false;

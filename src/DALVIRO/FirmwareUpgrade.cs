@@ -24,9 +24,9 @@ namespace DALVIRO
         public String FirmUpgrade(List<String> script)
         {
             String clientname = Dns.GetHostName();
-            String ripResponseUrl = "         <UPDATE_RIB_FIRMWARE IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
-            String ifResponseUrl = "         <UPDATE_LANG_PACK IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
-            String fwResponseUrl = "         <UPDATE_FIRMWARE IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
+            String ribFirmwareLine = "         <UPDATE_RIB_FIRMWARE IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
+            String langPackLine = "         <UPDATE_LANG_PACK IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
+            String firmwareLine = "         <UPDATE_FIRMWARE IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
 
             List<String> result = new List<string>();
             // Content-length of the script: each line goes with the "\n" that SendLine adds
@@ -45,8 +45,8 @@ namespace DALVIRO
                     }
                     else
                     {
-                        length += ripResponseUrl.Length + 1;
-                        result.Add(ripResponseUrl);
+                        length += ribFirmwareLine.Length + 1;
+                        result.Add(ribFirmwareLine);
                     }
                 }
             }
@@ -64,8 +64,8 @@ namespace DALVIRO
                     }
                     else
                     {
-                        length += ifResponseUrl.Length + 1;
-                        result.Add(ifResponseUrl);
+                        length += langPackLine.Length + 1;
+                        result.Add(langPackLine);
                     }
                 }
             }
@@ -82,8 +82,8 @@ namespace DALVIRO
                 }
                 else
                 {
-                    length += fwResponseUrl.Length + 1;
-                    result.Add(fwResponseUrl);
+                    length += firmwareLine.Length + 1;
+                    result.Add(firmwareLine);
                 }
             }
 
@@ -105,9 +105,9 @@ namespace DALVIRO
             byte[] fw;
             try
             {
-                int length1 = (int)br.BaseStream.Length;
-                fw = new byte[length1];
-                br.Read(fw, 0, length1);
+                int imageLength = (int)br.BaseStream.Length;
+                fw = new byte[imageLength];
+                br.Read(fw, 0, imageLength);
             }
             finally
             {
@@ -178,9 +178,9 @@ namespace DALVIRO
             Int32 foundCookie = 0;
             char[] rcvbuf = new char[20480];
             String Cookie = String.Empty;
-            Boolean done = true;
+            Boolean receiving = true;
 
-            while (done)
+            while (receiving)
             {
                 // get some data back
                 // need to iterate over the data to get the FORM POST code and cookie
@@ -193,7 +193,7 @@ namespace DALVIRO
 
                 if (foundCookie == 0)
                 {
-                    done = false;
+                    receiving = false;
                 }
                 if (foundCookie < 0)
                 {
@@ -208,14 +208,14 @@ namespace DALVIRO
 
                 if (TempCookie.Contains(FindCookie))
                 {
-                    int TotalCookie = TempCookie.IndexOf("Set-Cookie: RibclFlash=");
-                    Cookie = TempCookie.Substring(TotalCookie + 4);
+                    int cookieIndex = TempCookie.IndexOf("Set-Cookie: RibclFlash=");
+                    Cookie = TempCookie.Substring(cookieIndex + 4);
                     Cookie = Cookie.Substring(0, 70);
                     Cookie = Cookie + "\r\n";
 
                     Trace.WriteLine(Cookie);
 
-                    done = false;
+                    receiving = false;
                 }
             } // end of while
             CheckAssembly.GetMethodResult("DisConnect", null);
@@ -249,39 +249,39 @@ namespace DALVIRO
             }
             if (Arguments.Verbose)
             {
-                StringBuilder temp = new StringBuilder();
-                int length1 = 0;
+                StringBuilder query = new StringBuilder();
+                int headerLength = 0;
                 for (int s = 0; s < packet.Length; s++)
                 {
-                    temp.Append(packet[s]);
-                    length1 += packet[s].Length;
+                    query.Append(packet[s]);
+                    headerLength += packet[s].Length;
                 }
                
-                Console.WriteLine("DALVIRO.exe: Sending (" + length1 + ")");
-                Console.WriteLine(temp.ToString());
+                Console.WriteLine("DALVIRO.exe: Sending (" + headerLength + ")");
+                Console.WriteLine(query.ToString());
                 for (int count = 0; count < data.Length; count++)
                 {
                     Console.WriteLine("DALVIRO.exe: Sending (" + data[count].Length + ")");
                     Console.WriteLine(data[count] + "\n");
                 }
             }
-            object result1 = CheckAssembly.GetMethodResult("iLOMultipleSend", new object[] { data, packet, Arguments.IP, Arguments.Port, true });
+            object response = CheckAssembly.GetMethodResult("iLOMultipleSend", new object[] { data, packet, Arguments.IP, Arguments.Port, true });
 
 
             if (GlobalVariable.CheckMessage)
                 return "ERROR";
 
-            String temp2 = result1.ToString();
+            String temp2 = response.ToString();
             return temp2;
         }
 
 
         public String UpdateFirmwareIlo2(ref byte[] buf, int count,int maxTime, List<String> script)
         {
-            StringBuilder logContainer = new StringBuilder();
+            StringBuilder xmlDeclaration = new StringBuilder();
             StringBuilder Log = new StringBuilder();
 
-            logContainer.AppendFormat("<?xml version=\"1.0\"?>\r\n");
+            xmlDeclaration.AppendFormat("<?xml version=\"1.0\"?>\r\n");
 
             CheckAssembly.GetMethodResult("Connect", new object[] { Arguments.IP, Convert.ToInt16(Arguments.Port) });
             if (GlobalVariable.CheckMessage)
@@ -292,12 +292,12 @@ namespace DALVIRO
             string ReturnResult = "";
             String Data = String.Empty;
             // sending <?xml version="1.0"?>
-            CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { logContainer.ToString() });
+            CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { xmlDeclaration.ToString() });
             Data = CheckAssembly.GetMethodResult("iLO2SingleReceive", null) as string;
             if (Arguments.Verbose)
             {
-                Log.Append("DALVIRO.exe: Sending (" + logContainer.ToString().Length + ")" + logContainer.ToString() + System.Environment.NewLine);
-                Console.WriteLine("DALVIRO.exe: Sending (" + logContainer.ToString().Length + ")" + logContainer.ToString() + System.Environment.NewLine);
+                Log.Append("DALVIRO.exe: Sending (" + xmlDeclaration.ToString().Length + ")" + xmlDeclaration.ToString() + System.Environment.NewLine);
+                Console.WriteLine("DALVIRO.exe: Sending (" + xmlDeclaration.ToString().Length + ")" + xmlDeclaration.ToString() + System.Environment.NewLine);
 
                 Log.Append(System.Environment.NewLine);
                 Console.Write("DALVIRO.exe: Receiving (" + Data.Length + ")" + System.Environment.NewLine);
@@ -378,14 +378,14 @@ namespace DALVIRO
                 {
 
 
-                    String tmp = "      <UPDATE_RIB_FIRMWARE IMAGE_LOCATION=\"" + tempLocation + "\" IMAGE_LENGTH=\"" + count + "\"/>" + System.Environment.NewLine;
+                    String ribFirmwareLine = "      <UPDATE_RIB_FIRMWARE IMAGE_LOCATION=\"" + tempLocation + "\" IMAGE_LENGTH=\"" + count + "\"/>" + System.Environment.NewLine;
 
                     if (Arguments.Verbose)
                     {
-                        Console.WriteLine("DALVIRO.exe: Sending (" + tmp.Length + ")" + tmp + "\n");
-                        SendandReceive.Append(System.Environment.NewLine + "DALVIRO.exe: Sending (" + tmp.Length + ")" + tmp + "\n");
+                        Console.WriteLine("DALVIRO.exe: Sending (" + ribFirmwareLine.Length + ")" + ribFirmwareLine + "\n");
+                        SendandReceive.Append(System.Environment.NewLine + "DALVIRO.exe: Sending (" + ribFirmwareLine.Length + ")" + ribFirmwareLine + "\n");
                     }
-                    CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { tmp });
+                    CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { ribFirmwareLine });
                     data = CheckAssembly.GetMethodResult("iLO2SingleReceive", null) as string;
                     if (Arguments.Verbose)
                     {
@@ -398,13 +398,13 @@ namespace DALVIRO
                     Trace.WriteLine("SENDING " + count.ToString("0000000") + " byte image.");
                     Trace.WriteLine("***************************");
 
-                    object[] temp = new object[] { buf, count, 0 };
+                    object[] sendFWArgs = new object[] { buf, count, 0 };
 
-                    ret = CheckAssembly.GetMethodResult("SendFW", temp) as string;
+                    ret = CheckAssembly.GetMethodResult("SendFW", sendFWArgs) as string;
 
                     if (GlobalVariable.CheckMessage)
                         return "ERROR";
-                    result = Convert.ToInt16(temp[2]);
+                    result = Convert.ToInt16(sendFWArgs[2]);
                     if (result == 1)
                     {
                         return ret;

@@ -58,8 +58,8 @@ namespace DALVIRO
             Console.WriteLine("\r\nHP Lights-Out Configuration Utility- DALVIRO v.1.0.0 dated 07/22/2013\r\n");
             Console.WriteLine("(c) MellaDor Company, 2013\r\n\r\n");
 
-            StringBuilder ilo2_lom = new StringBuilder();
-            ilo2_lom.AppendFormat("<?xml version=\"1.0\"?>\r\n");
+            StringBuilder xmlDeclaration = new StringBuilder();
+            xmlDeclaration.AppendFormat("<?xml version=\"1.0\"?>\r\n");
 
             ErrorList err = new ErrorList();
             Message message = new Message();
@@ -97,20 +97,20 @@ namespace DALVIRO
 
                                 if (GlobalVariable.IsUpgradeFW == false)
                                 {
-                                    String[] queryLanguage = { "POST /ribcl HTTP/1.1\r\n", "HOST: " + serverName + "\r\n", "Transfer_Encoding: chunked\r\n", "Content-length: " + scriptlength + "\r\n", "Connection: Close\r\n\r\n" };
+                                    String[] header = { "POST /ribcl HTTP/1.1\r\n", "HOST: " + serverName + "\r\n", "Transfer_Encoding: chunked\r\n", "Content-length: " + scriptlength + "\r\n", "Connection: Close\r\n\r\n" };
                                     String[] str = scripttext.Split(new char[] { '\n' });
 
 
                                     if (Arguments.Verbose)
                                     {
                                         StringBuilder query = new StringBuilder();
-                                        int index1 = 0;
-                                        for (int i = 0; i < queryLanguage.Length; i++)
+                                        int headerLength = 0;
+                                        for (int i = 0; i < header.Length; i++)
                                         {
-                                            query.Append(queryLanguage[i]);
-                                            index1 += queryLanguage[i].Length;
+                                            query.Append(header[i]);
+                                            headerLength += header[i].Length;
                                         }
-                                        Console.WriteLine("DALVIRO.exe: Sending (" + index1 + ")");
+                                        Console.WriteLine("DALVIRO.exe: Sending (" + headerLength + ")");
                                         Console.WriteLine(query.ToString());
                                         for (int i = 0; i < str.Length; i++)
                                         {
@@ -119,12 +119,12 @@ namespace DALVIRO
                                         }
                                     }
 
-                                    Object objRecv1 = CheckAssembly.GetMethodResult("iLOMultipleSend", new object[] { str, queryLanguage, Arguments.IP, Arguments.Port,false });
+                                    Object objRecv = CheckAssembly.GetMethodResult("iLOMultipleSend", new object[] { str, header, Arguments.IP, Arguments.Port,false });
                                     if (GlobalVariable.CheckMessage)
                                     {
                                         return;
                                     }
-                                    GlobalVariable.Message = objRecv1.ToString();
+                                    GlobalVariable.Message = objRecv.ToString();
                                 }
                                 else  //fw Update
                                 {
@@ -246,10 +246,10 @@ namespace DALVIRO
                                     String recvstr = string.Empty;
                                     if (Arguments.Verbose)
                                     {
-                                        strResult.Append("DALVIRO.exe: Sending (" + ilo2_lom.ToString().Length + ") " + ilo2_lom.ToString());
-                                        Console.WriteLine("DALVIRO.exe: Sending (" + ilo2_lom.ToString().Length + ") " + ilo2_lom.ToString());
+                                        strResult.Append("DALVIRO.exe: Sending (" + xmlDeclaration.ToString().Length + ") " + xmlDeclaration.ToString());
+                                        Console.WriteLine("DALVIRO.exe: Sending (" + xmlDeclaration.ToString().Length + ") " + xmlDeclaration.ToString());
                                     }
-                                    CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { ilo2_lom.ToString() });
+                                    CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { xmlDeclaration.ToString() });
                                     CheckAssembly.GetMethodResult("iLO2SingleReceive", null);
 
 

@@ -275,13 +275,13 @@ namespace HPSSLConnection
 			StringBuilder messageData; 
 			string Error="ERROR";
 			byte[] buffer = new byte[4096]; 
-			string sportnum;
+			string connectError;
 			Trace.WriteLine("Detecting iLO Device..");
 			Trace.WriteLine(ipAddress + "\n");
 			string endRIBCL = "</RIBCL>";
 			try
 			{
-				if(Connect(ipAddress ,Convert.ToInt32(port),out sslStream,out client,out sportnum))
+				if(Connect(ipAddress ,Convert.ToInt32(port),out sslStream,out client,out connectError))
 				{
 					Console.WriteLine("Negotiated cipher:"+sslStream.CipherStrength+"-bit "+sslStream.CipherAlgorithm+" with "+sslStream.HashStrength+"-bit "+sslStream.HashAlgorithm+" and "+sslStream.KeyExchangeStrength+"-bit "+sslStream.KeyExchangeAlgorithm+Environment.NewLine);
 					
