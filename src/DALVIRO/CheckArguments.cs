@@ -292,9 +292,6 @@ namespace DALVIRO
 
             if (GlobalVariable.IsIPV6)
             {
-                //find the count of ':'   
-                int count = CountStringOccurrences(Server, ":");
-
                 //if ']' exists then find the index
                 if (pos_close_bracket != 0)
                 {
@@ -392,7 +389,7 @@ namespace DALVIRO
                         return true;
                     }
 
-                    Arguments.IP = ServerName; ;
+                    Arguments.IP = ServerName;
 
                     string port = Server.Substring(pos + 1);
                     if (port.Length < 2)
@@ -430,9 +427,7 @@ namespace DALVIRO
                 int u = userToken.Length;
                 temp = temp.Substring(temp.IndexOf(userToken) + u);
                 temp = temp.Substring(0, temp.IndexOf("\""));
-                int replaceLength = temp.Length ;
-                string username2 = temp.Substring(0, replaceLength);
-                Arguments.UserName = username2;
+                Arguments.UserName = temp;
 
 
             } //if user name is null
@@ -446,9 +441,7 @@ namespace DALVIRO
                 temp = Arguments.Buffer;
                 temp =temp.Substring(temp.IndexOf(passwordToken) + p);
                 temp = temp.Substring(0, temp.IndexOf("\""));
-                int replaceLength = temp.Length ;
-                string password2 = temp.Substring(0, replaceLength);
-                Arguments.Password = password2;
+                Arguments.Password = temp;
                 
                 
             } //if password is null
@@ -473,18 +466,14 @@ namespace DALVIRO
                 if (str == startToken[1])
                 {
                     string password = part.Substring(0, part.IndexOf(">"));
-                    int replaceLength = password.Length;
-                    password = password.Substring(0, replaceLength-1);
-                    Arguments.Password = password;
+                    Arguments.Password = password.Substring(0, password.Length - 1);
                     
                 }
                 //If iteration is for Username
                 else
                 {
                     string userName = part.Substring(0, part.IndexOf(startToken[1]));
-                    int replaceLength = userName.Length;
-                    userName = userName.Substring(0, replaceLength - 2);
-                    Arguments.UserName = userName;
+                    Arguments.UserName = userName.Substring(0, userName.Length - 2);
 
                 }
 
@@ -519,7 +508,6 @@ namespace DALVIRO
                         builder = Arguments.Buffer;
                     }
 
-                    //[STEP 1]
                     foreach (string str in startToken)
                     {
                         int u = str.Length;
@@ -547,7 +535,6 @@ namespace DALVIRO
                     //Take that and start from <RIBCL to END
                     //do the search for UPDATE_RIB_FIRMWARE and
                     //UPDATE_LANG_PACK to get the size of image file
-                    //[STEP 2]                       
 
                     //Read from <RIBCL
                     string operations = builder;
@@ -563,7 +550,6 @@ namespace DALVIRO
 
 
                     operations = operations.Substring(index);
-                    var length = operations.Length;
 
                     char[] delimiters = new char[] { '\r', '\n' };
 
@@ -1082,9 +1068,6 @@ namespace DALVIRO
 
                                     if (GlobalVariable.IsIPV6)
                                     {
-                                        //find the count of ':'   
-                                        int count = CountStringOccurrences(args[i+1], ":");
-                                        
                                         //if ']' exists then find the index
                                         if (pos_close_bracket != 0)
                                         {
@@ -1182,7 +1165,7 @@ namespace DALVIRO
                                                 break;
                                             }
 
-                                            Arguments.IP = ServerName; ;
+                                            Arguments.IP = ServerName;
 
                                             string port = args[i + 1].Substring(pos + 1);
                                             if (port.Length < 2)

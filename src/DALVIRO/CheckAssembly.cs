@@ -22,7 +22,7 @@ namespace DALVIRO
         {
             try
             {
-                if (GlobalVariable.CheckDLLPath.Equals(true))
+                if (GlobalVariable.CheckDLLPath)
                 {
                     SSLAssembly = Assembly.LoadFile(GlobalVariable.DLLPath + "HPSSLConnection.dll");
                 }

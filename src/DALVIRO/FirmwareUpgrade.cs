@@ -12,7 +12,7 @@ namespace DALVIRO
     class FirmwareUpgrade
     {
 
-        private Int32 fwsize = new Int32();
+        private Int32 fwsize;
 
         private enum State
         {
@@ -146,9 +146,7 @@ namespace DALVIRO
 
                 if (status == 1)
                 {
-                    String result10 = "\nERROR:Could not send the firmware image file.";
-
-                    return result10;
+                    return "\nERROR:Could not send the firmware image file.";
                 }
                 else if (GlobalVariable.CheckMessage)
                 {
@@ -271,8 +269,7 @@ namespace DALVIRO
             if (GlobalVariable.CheckMessage)
                 return "ERROR";
 
-            String temp2 = response.ToString();
-            return temp2;
+            return response.ToString();
         }
 
 

@@ -93,7 +93,6 @@ namespace DALVIRO
                                 int index = scripttext.LastIndexOf("<RIBCL");
                                 scripttext = scripttext.Substring(index);
                                 int scriptlength = scripttext.Length;
-                                string recvstr = string.Empty;
 
                                 if (GlobalVariable.IsUpgradeFW == false)
                                 {
@@ -221,7 +220,6 @@ namespace DALVIRO
                                     string scripttext = Arguments.Buffer;
                                     int index = scripttext.LastIndexOf("<RIBCL");
                                     scripttext = scripttext.Substring(index);
-                                    int scriptlength = scripttext.Length;
                                     String[] str = scripttext.Split(new char[] { '\n' });
 
                                     List<string> listStr = new List<string>();
@@ -256,8 +254,8 @@ namespace DALVIRO
                                     String sendLOCFG = "<LOCFG VERSION=\"1.0.0\">\r\n";
                                     if (Arguments.Verbose)
                                     {
-                                        strResult.Append("DALVIRO.exe: Sending (" + sendLOCFG.ToString().Length + ") " + sendLOCFG.ToString());
-                                        Console.WriteLine("DALVIRO.exe: Sending (" + sendLOCFG.ToString().Length + ") " + sendLOCFG.ToString());
+                                        strResult.Append("DALVIRO.exe: Sending (" + sendLOCFG.Length + ") " + sendLOCFG);
+                                        Console.WriteLine("DALVIRO.exe: Sending (" + sendLOCFG.Length + ") " + sendLOCFG);
                                     }
                                     CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { sendLOCFG });
                                     recvstr = CheckAssembly.GetMethodResult("iLO2SingleReceive", null).ToString();
@@ -294,7 +292,6 @@ namespace DALVIRO
                                     string scripttext = Arguments.Buffer;
                                     int index = scripttext.LastIndexOf("<RIBCL");
                                     scripttext = scripttext.Substring(index);
-                                    int scriptlength = scripttext.Length;
                                     String[] str = scripttext.Split(new char[] { '\r', '\n' });
 
                                     List<string> listStr = new List<string>();

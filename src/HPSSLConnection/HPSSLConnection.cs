@@ -97,7 +97,6 @@ namespace HPSSLConnection
 		/// </summary> 
 		public string iLOMultipleSend(string[] script, string[] arrHeader, string machineName, string port, bool IsFirmwareFlash)
 		{
-			string responseString = string.Empty;;
 			string respString = string.Empty;
 			bool retVal=SendLine(arrHeader, script, machineName, port);
 			if(retVal == true)
@@ -125,7 +124,6 @@ namespace HPSSLConnection
 			int seg = 0; 
 			string returnStr=""; 
 			bool firstTime = true; 
-			int tbytes=0; 
 			
 			
 			byte[] buffer = new byte[4096]; 
@@ -166,7 +164,6 @@ namespace HPSSLConnection
 						}				 
 						chunksize = messageString.Length; 
 					} 
-					tbytes+=seg; 
 					//Bad request or Not implemented error 
 					if(messageString.IndexOf("Bad Request")>0||messageString.IndexOf("Not Implemented")>0) 
 					{ 
@@ -465,8 +462,7 @@ namespace HPSSLConnection
 					for (int nHeader=0;nHeader<arrHeader.Length ;nHeader++ ) 
 					{ 
 					
-						string Buff = ""; 
-						Buff = arrHeader[nHeader]; 
+						string Buff = arrHeader[nHeader]; 
 						ASCIIEncoding encoding = new ASCIIEncoding(); 
 						encoding.GetBytes(Buff, 0, Buff.Length, buffer, 0); 
 					
@@ -478,8 +474,7 @@ namespace HPSSLConnection
 					Array.Clear(buffer,0,buffer.Length);
 					for(int i=0; i<script.Length; i++) 
 					{ 
-						string Buff = ""; 
-						Buff = script[i] +"\n";
+						string Buff = script[i] +"\n";
 						ASCIIEncoding encoding = new ASCIIEncoding(); 
 						encoding.GetBytes(Buff, 0, Buff.Length, buffer, 0); 
 				    
@@ -526,8 +521,7 @@ namespace HPSSLConnection
 					for(int i=0; i<script.Length; i++) 
 					{ 
 					
-						string Buff = ""; 
-						Buff = script[i] +"\n";
+						string Buff = script[i] +"\n";
 						ASCIIEncoding encoding = new ASCIIEncoding(); 
 						encoding.GetBytes(Buff, 0, Buff.Length, buffer, 0); 
 				    
