@@ -206,7 +206,7 @@ namespace DALVIRO
 
                 if (TempCookie.Contains(FindCookie))
                 {
-                    int cookieIndex = TempCookie.IndexOf("Set-Cookie: RibclFlash=");
+                    int cookieIndex = TempCookie.IndexOf(FindCookie);
                     Cookie = TempCookie.Substring(cookieIndex + 4);
                     Cookie = Cookie.Substring(0, 70);
                     Cookie = Cookie + "\r\n";

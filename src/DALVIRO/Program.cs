@@ -55,7 +55,7 @@ namespace DALVIRO
             {
                 return;
             }
-            Console.WriteLine("\r\nHP Lights-Out Configuration Utility- DALVIRO v.1.0.0 dated 07/22/2013\r\n");
+            Console.WriteLine("\r\nHP Lights-Out Configuration Utility- DALVIRO v." + LOCFG_VERSION + " dated " + LOCFG_DATE + "\r\n");
             Console.WriteLine("(c) MellaDor Company, 2013\r\n\r\n");
 
             StringBuilder xmlDeclaration = new StringBuilder();
@@ -251,7 +251,7 @@ namespace DALVIRO
                                     CheckAssembly.GetMethodResult("iLO2SingleReceive", null);
 
 
-                                    String sendLOCFG = "<LOCFG VERSION=\"1.0.0\">\r\n";
+                                    String sendLOCFG = "<LOCFG VERSION=\"" + LOCFG_VERSION + "\">\r\n";
                                     if (Arguments.Verbose)
                                     {
                                         strResult.Append("DALVIRO.exe: Sending (" + sendLOCFG.Length + ") " + sendLOCFG);
