@@ -29,7 +29,6 @@ namespace DALVIRO
             String firmwareLine = "         <UPDATE_FIRMWARE IMAGE_LOCATION=\"" + GlobalVariable.FirmWareFile + "\" IMAGE_LENGTH=\"" + GlobalVariable.FirmwareSize + "\"/>\r";
 
             List<String> result = new List<string>();
-            // Content-length of the script: each line goes with the "\n" that SendLine adds
             int length = 0;
             if (GlobalVariable.FirmWareFile.Contains(".bin"))
             {
@@ -39,13 +38,11 @@ namespace DALVIRO
 
                     if (!(script[i].Contains("UPDATE_RIB_FIRMWARE")))
                     {
-                        length += script[i].Length + 1;
                         result.Add(script[i]);
 
                     }
                     else
                     {
-                        length += ribFirmwareLine.Length + 1;
                         result.Add(ribFirmwareLine);
                     }
                 }
@@ -58,13 +55,11 @@ namespace DALVIRO
                 {
                     if (!(script[i].Contains("UPDATE_LANG_PACK")))
                     {
-                        length += script[i].Length + 1;
                         result.Add(script[i]);
 
                     }
                     else
                     {
-                        length += langPackLine.Length + 1;
                         result.Add(langPackLine);
                     }
                 }
@@ -76,15 +71,19 @@ namespace DALVIRO
 
                 if (!(script[i].Contains("UPDATE_FIRMWARE")))
                 {
-                    length += script[i].Length + 1;
                     result.Add(script[i]);
 
                 }
                 else
                 {
-                    length += firmwareLine.Length + 1;
                     result.Add(firmwareLine);
                 }
+            }
+
+            // Content-length of the script: each line goes with the "\n" that SendLine adds
+            foreach (String line in result)
+            {
+                length += line.Length + 1;
             }
 
             String fileType = "--" + GlobalVariable.Boundary +
