@@ -526,8 +526,11 @@ namespace DALVIRO
                         }
                     }          
 
-                    builder = builder.Replace(Token[0], userName + "\" ");
-                    builder = builder.Replace(Token[1], password + "\"");
+                    //replace the tokens where they stand, not their text all over the script
+                    int at = builder.IndexOf(startToken[0]) + startToken[0].Length;
+                    builder = builder.Remove(at, Token[0].Length).Insert(at, userName + "\" ");
+                    at = builder.IndexOf(startToken[1]) + startToken[1].Length;
+                    builder = builder.Remove(at, Token[1].Length).Insert(at, password + "\"");
            
                     //Argument.Buffer is having the buffer with proper username
                     //and password when reach till here
@@ -618,6 +621,14 @@ namespace DALVIRO
 
                     }
 
+                    //no line up to the last UPDATE_ tag named the image file
+                    if (GlobalVariable.IsUpgradeFW && GlobalVariable.FirmWareFile == null && !GlobalVariable.CheckMessage)
+                    {
+                        Console.WriteLine("ERROR:Cannot open Firmware image file ");
+                        GlobalVariable.Message = "\nERROR:Cannot open Firmware image file ";
+                        GlobalVariable.SetCheckMessage(true);
+                    }
+
                     if (upgradeFirmware)
                     {
                         var input = string.Empty;
@@ -679,7 +690,7 @@ namespace DALVIRO
             // IMAGE_LOCATION="
             index = content.IndexOf("IMAGE_LOCATION=\"");
 
-            if (index != 0)
+            if (index != -1)
             {
                 //read the content posted ahead of IMAGE_LOCATION="
                 endData = content.Substring(index + 16);
@@ -966,6 +977,7 @@ namespace DALVIRO
                                     {
                                         Console.WriteLine("ERROR:Server IP address or Fully Qualified Domain Name specified with the 's' option must be 50 characters or less\n");
                                         GlobalVariable.Message = "\nERROR:Server IP address or Fully Qualified Domain Name specified with the 's' option must be 50 characters or less\n";
+                                        GlobalVariable.SetCheckMessage(true);
                                         break;
                                     }
                                     
@@ -1519,13 +1531,13 @@ namespace DALVIRO
             {
                 if (str.Contains("="))
                 {
-                    string[] ARRSUB2 = str.Split('=');
+                    string[] ARRSUB2 = str.Split(new char[] { '=' }, 2);
                     if (ARRSUB2[1] != "")
                     {
                         if ((ARRSUB2[0].Length < MAX_VARIABLES_LENGTH) &&
                             (ARRSUB2[1].Length < MAX_VARIABLES_LENGTH))
                         {
-                                SubHash.Add(ARRSUB2[0], ARRSUB2[1]);
+                                SubHash[ARRSUB2[0]] = ARRSUB2[1];
                                 continue;
                         }
                         else

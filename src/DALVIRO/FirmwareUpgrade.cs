@@ -427,7 +427,7 @@ namespace DALVIRO
             BufferData.Append(GlobalVariable.Message);
             byte[] sendbuff = System.Text.Encoding.ASCII.GetBytes(stringData);
 
-            Ping pingSender = new Ping();
+            using Ping pingSender = new Ping();
             PingOptions options = new PingOptions();
 
             State state = State.WAIT_FOR_RESET;

@@ -29,16 +29,16 @@ namespace DALVIRO
                 length = binPath.Length;
                 try
                 {
-                    if (indexOf_exe == length - 12 && indexOf_exe != -1)//12 is the length of "DALVIRO.exe"
+                    if (indexOf_exe == length - 11 && indexOf_exe != -1)//11 is the length of "DALVIRO.exe"
                     {
-                        binPath = binPath.Substring(0, length - 12);
+                        binPath = binPath.Substring(0, length - 11);
                         GlobalVariable.DLLPath = binPath;
                         GlobalVariable.CheckDLLPath = true;
 
                     }
-                    else if (indexOf_NoExe == length - 8 && indexOf_NoExe != -1)//8 is the length of "DALVIRO"
+                    else if (indexOf_NoExe == length - 7 && indexOf_NoExe != -1)//7 is the length of "DALVIRO"
                     {
-                        binPath = binPath.Substring(0, length - 8);
+                        binPath = binPath.Substring(0, length - 7);
                         GlobalVariable.DLLPath = binPath;
                         GlobalVariable.CheckDLLPath = true;
                     }
@@ -452,7 +452,6 @@ namespace DALVIRO
                                     Console.WriteLine(Arguments.FileName + " is a Invalid XML file.");
 
                                 }
-                                System.IO.File.Delete(Path.GetFullPath("Buffer.xml"));
 
                             }
                             catch (DllNotFoundException )
@@ -466,6 +465,10 @@ namespace DALVIRO
                                 Console.WriteLine("ERROR:" + e.Message);
                                 GlobalVariable.Message = "ERROR:" + e.Message;
 
+                            }
+                            finally
+                            {
+                                System.IO.File.Delete(Path.GetFullPath("Buffer.xml"));
                             }
                         }
                         else

@@ -51,6 +51,11 @@ namespace DALVIRO.Tests
 
             output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script, "-u", "admin", "-p", "admin123");
             Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
+
+            // the password goes in its place, not for every text like the script's: here each quote
+            output = Dalviro.Run(folder, "-s", ilo.Server, "-f", WriteScript("", "<GET_HOST_POWER_STATUS/>"), "-u", "admin", "-p", "admin123");
+            Assert.Contains("MESSAGE='No error'", output);
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
         }
 
         [Fact]
@@ -60,6 +65,11 @@ namespace DALVIRO.Tests
             string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script, "-t", "power=Yes");
             Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
             Assert.Contains("SET_HOST_POWER HOST_POWER=Yes", ilo.Output);
+
+            // a name given twice takes its last value, and a value may hold '='
+            output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script, "-t", "power=No,power=a=b");
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
+            Assert.Contains("SET_HOST_POWER HOST_POWER=a=b", ilo.Output);
 
             output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script, "-t", "power");
             Assert.Contains("ERROR:Improper value passed.", output);
@@ -106,6 +116,17 @@ namespace DALVIRO.Tests
             Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
             Assert.Contains("image of " + size + " bytes uploaded", ilo.Output);
             Assert.Contains(command + " IMAGE_LOCATION=" + image + " IMAGE_LENGTH=" + size, ilo.Output);
+        }
+
+        [Fact]
+        public void ImageLocationOnALaterLineOfTheCommandIsFound()
+        {
+            File.WriteAllBytes(Path.Combine(folder, "later.bin"), new byte[40000]);
+            File.WriteAllText(Path.Combine(folder, "later.xml"), Dalviro.Script("admin", "admin123", "RIB_INFO MODE=\"write\"",
+                "<UPDATE_RIB_FIRMWARE>", "<TPM_ENABLED VALUE=\"No\" IMAGE_LOCATION=\"later.bin\"/>", "</UPDATE_RIB_FIRMWARE>"));
+            string output = Dalviro.Run(folder, "-s", ilo.Server, "-f", "later.xml");
+            Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
+            Assert.Contains("image of 40000 bytes uploaded", ilo.Output);
         }
 
         [Fact]

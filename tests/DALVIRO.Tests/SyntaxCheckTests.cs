@@ -17,5 +17,17 @@ namespace DALVIRO.Tests
             Assert.Contains(verdict, output);
             Assert.False(File.Exists(Path.Combine(folder, "Buffer.xml")));
         }
+
+        [Fact]
+        public void CheckWithoutParserDllSaysSo()
+        {
+            string folder = Dalviro.NewFolder(withDll: false);
+            foreach (string file in Directory.GetFiles(Dalviro.Dir))
+                if (Path.GetFileName(file) != "Parser.dll") File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            File.WriteAllText(Path.Combine(folder, "script.xml"), "<RIBCL VERSION=\"2.0\"></RIBCL>");
+            string output = Dalviro.Exec(folder, null, Path.Combine(folder, "DALVIRO"), "-c", "-f", "script.xml");
+            Assert.Contains("ERROR:  Unable to locate 'Parser.dll'", output);
+            Assert.False(File.Exists(Path.Combine(folder, "Buffer.xml")));
+        }
     }
 }

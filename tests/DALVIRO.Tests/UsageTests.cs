@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -21,11 +22,14 @@ namespace DALVIRO.Tests
         [InlineData("ERROR:Duplicate arguments found !!!", "-v", "-v", "-f", "script.xml")]
         [InlineData("ERROR:Specified filename not found.", "-f", "missing.xml")]
         [InlineData("ERROR:XML file not found", "-f", "script.txt")]
+        [InlineData("must be 50 characters or less", "-s", "ilo-with-a-name-much-longer-than-fifty-characters.example.com", "-f", "script.xml")]
         public void ArgumentErrorPrintsItsLineThenUsage(string error, params string[] args)
         {
             string folder = Dalviro.NewFolder();
-            File.WriteAllText(Path.Combine(folder, "script.xml"), "<RIBCL VERSION=\"2.0\"></RIBCL>");
-            string output = Dalviro.Run(folder, args);
+            File.WriteAllText(Path.Combine(folder, "script.xml"), Dalviro.Script("admin", "admin123", "SERVER_INFO MODE=\"read\"", "<GET_HOST_POWER_STATUS/>"));
+            // the server in the environment does not stand in for a bad -s
+            var env = new Dictionary<string, string> { ["DEVICEIPADDRESS0"] = "127.0.0.1:" + StandIn.FreePort() };
+            string output = Dalviro.Run(folder, env, args);
             Assert.Contains(error, output);
             Assert.True(output.IndexOf(error) < output.IndexOf(Usage), output);
         }
