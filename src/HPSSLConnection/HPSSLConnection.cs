@@ -54,6 +54,7 @@ namespace HPSSLConnection
 				} 
 				Console.WriteLine ("Authentication failed - closing the connection."); 
 				client.Close(); 
+				throw;
 			} 
 		}
 		public void DisConnect()
@@ -105,6 +106,7 @@ namespace HPSSLConnection
 				if (string.Empty == respString)
 				{
 					Console.WriteLine ("\n\nERROR - Failed to receive any responses from iLO. iLO might be busy. Please retry after some time.");
+					respString = "ERROR - Failed to receive any responses from iLO.";
 				}
 				sslStream.Flush();
 				client.Close();
@@ -128,6 +130,8 @@ namespace HPSSLConnection
 			
 			byte[] buffer = new byte[4096]; 
 			StringBuilder messageData = new StringBuilder(); 
+			// one decoder for all reads: it keeps a character split between two of them
+			Decoder decoder = System.Text.Encoding.UTF8.GetDecoder(); 
 			
 			try 
 			{ 
@@ -140,7 +144,6 @@ namespace HPSSLConnection
 					Trace.WriteLine("firstTime:"+firstTime); 
 					
 					// Convert the buffer into a string and append it to the complete response recvd. 
-					Decoder decoder = System.Text.Encoding.UTF8.GetDecoder(); 
 					char[] chars = new char[decoder.GetCharCount(buffer, 0, seg)]; 
 					decoder.GetChars(buffer, 0, seg, chars, 0); 
 					string messageString = new string(chars); 
@@ -154,7 +157,7 @@ namespace HPSSLConnection
 							messageString = messageString.Substring(temp); 
 							chunksize = messageString.Length; 
 						} 
-						if ((messageString[0] == '\r' && messageString[1] == '\n' && messageString[chunksize-2] == '\r' && messageString[chunksize-1] == '\n')) 
+						if ((chunksize > 1 && messageString[0] == '\r' && messageString[1] == '\n' && messageString[chunksize-2] == '\r' && messageString[chunksize-1] == '\n')) 
 						{ 
 							messageString = messageString.Substring(2); 
 							if (chunksize >= 5) 
@@ -200,6 +203,7 @@ namespace HPSSLConnection
 				Trace.Write(ex.Message);
 				Trace.WriteLine("");
 				messageData.Append(""); 
+				messageData.Append("ERROR :" + ex.Message); 
 				returnStr=messageData.ToString(); 
 				sslStream.Flush();
 				client.Close();
@@ -290,6 +294,7 @@ namespace HPSSLConnection
 						Trace.WriteLine("Sending ...line: " + line.Length + " characters\n");  
 						Trace.WriteLine("Waiting for Read()");
 						messageData = new StringBuilder();
+						Decoder decoder = System.Text.Encoding.UTF8.GetDecoder(); 
 						int bytes = -1;
 						do //after sending the SSL command, read back all of what the server has to say to get some info about the iLO device
 						{ 
@@ -304,7 +309,6 @@ namespace HPSSLConnection
 							returnStr=""; Error = "ERROR: Unable to read data on the SSL stream from server :"+ipAddress;break;
 							}
 							//read SSL response as many times as needed to parse it out.
-							Decoder decoder = System.Text.Encoding.UTF8.GetDecoder(); 
 							//char some array with the number of characters 
 							char[] chars = new char[decoder.GetCharCount(buffer, 0, bytes)]; 
 							decoder.GetChars(buffer, 0, bytes, chars, 0); 
@@ -542,7 +546,7 @@ namespace HPSSLConnection
 					return false;
 				}
 			}
-			return true; 
+			return retValue; 
 		} 
 		/// <summary> 
 		/// Time Out value for the Send 

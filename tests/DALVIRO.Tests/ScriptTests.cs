@@ -39,6 +39,10 @@ namespace DALVIRO.Tests
             output = Dalviro.Run(folder, new Dictionary<string, string> { ["SSL_CERT_DIR"] = "/etc/ssl/certs" }, "-s", ilo.Server, "-f", script);
             Assert.Contains("ERROR:Authentication failed - closing the connection.", output);
             Assert.DoesNotContain("MESSAGE=", output);
+
+            // an iLO that closes the connection without an answer (the stand-in does, for a script it cannot parse)
+            output = Dalviro.Run(folder, "-s", ilo.Server, "-f", WriteScript("admin123", "<GET_SERVER_NAME>"));
+            Assert.Contains("Script failed for IP:" + ilo.Server, output);
         }
 
         [Fact]
