@@ -56,7 +56,7 @@ namespace DALVIRO.Tests
             output = Dalviro.Run(folder, "-s", ilo.Server, "-f", script, "-u", "admin", "-p", "admin123");
             Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
 
-            // the password goes in its place, not for every text like the script's: here each quote
+            // an empty password in the script: -p goes in its place, not in place of every quote in the script
             output = Dalviro.Run(folder, "-s", ilo.Server, "-f", WriteScript("", "<GET_HOST_POWER_STATUS/>"), "-u", "admin", "-p", "admin123");
             Assert.Contains("MESSAGE='No error'", output);
             Assert.Contains("Script succeeded for IP:" + ilo.Server, output);
