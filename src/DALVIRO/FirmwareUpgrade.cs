@@ -114,7 +114,7 @@ namespace DALVIRO
                     br.Dispose();
             }
 
-            CheckAssembly.GetMethodResult("Connect", new object[] { Arguments.IP, Convert.ToInt16(Arguments.Port) });
+            CheckAssembly.GetMethodResult("Connect", new object[] { Arguments.IP, Convert.ToInt32(Arguments.Port) });
             CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { firmwareurl });
             CheckAssembly.GetMethodResult("iLOSingleSend", new object[] { fileType });
             fwsize -= fileType.Length;
@@ -279,7 +279,7 @@ namespace DALVIRO
 
             xmlDeclaration.AppendFormat("<?xml version=\"1.0\"?>\r\n");
 
-            CheckAssembly.GetMethodResult("Connect", new object[] { Arguments.IP, Convert.ToInt16(Arguments.Port) });
+            CheckAssembly.GetMethodResult("Connect", new object[] { Arguments.IP, Convert.ToInt32(Arguments.Port) });
             if (GlobalVariable.CheckMessage)
             {              
                 return "ERROR";
@@ -350,7 +350,14 @@ namespace DALVIRO
             GlobalVariable.Message = Log.ToString();
             Thread.Sleep(1000);
 
-            WaitForReset(maxTime);
+            try
+            {
+                WaitForReset(maxTime);
+            }
+            catch (Exception e)
+            {
+                return "ERROR:" + e.Message;
+            }
             Log.Replace(Log.ToString(), GlobalVariable.Message);
             
             return ReturnResult;

@@ -237,7 +237,7 @@ namespace DALVIRO
 
                                     }
 
-                                    CheckAssembly.GetMethodResult("Connect", new object[]{Arguments.IP,Convert.ToInt16(Arguments.Port)}); 
+                                    CheckAssembly.GetMethodResult("Connect", new object[]{Arguments.IP,Convert.ToInt32(Arguments.Port)}); 
 
                                     Console.WriteLine("Sending script...\n");
 

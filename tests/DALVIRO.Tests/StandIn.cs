@@ -51,7 +51,7 @@ namespace DALVIRO.Tests
         /// <summary>All the stand-in has printed so far.</summary>
         public string Output { get { lock (output) return output.ToString(); } }
 
-        /// <summary>A port below 32768 that nothing listens on (DALVIRO converts some ports with Convert.ToInt16).</summary>
+        /// <summary>A port below 32768 that nothing listens on.</summary>
         public static int FreePort()
         {
             var random = new Random();
